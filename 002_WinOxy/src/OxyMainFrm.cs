@@ -3450,8 +3450,8 @@ namespace WinOxy
             Microsoft.Office.Interop.Word.Application a = null;
             try
             {
-                // GetActiveObject throws COMException when no Word instance is registered; that
-                // case returns null.
+                // GetActiveObject throws when no Word instance is registered (COMException on
+                // Windows, NotImplementedException under Mono); that case returns null.
                 object wordInTable = Marshal.GetActiveObject("Word.Application");
                 a = wordInTable as Microsoft.Office.Interop.Word.Application;
                 if (a != null)
@@ -3459,7 +3459,7 @@ namespace WinOxy
                     return a;
                 }
             }
-            catch (COMException)
+            catch (Exception)
             {
                 a = null;
             }

@@ -1,0 +1,192 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+
+namespace CommandManagement
+{
+    /// <summary>
+    /// Связывает команды программы с пунктами меню и кнопками панелей инструментов. Щелчок по
+    /// любому экземпляру вызывает обработчик выполнения команды; в простое приложения обработчики
+    /// обновления задают Enabled и Checked всех экземпляров.
+    /// </summary>
+    public class CommandManager
+    {
+        private CommandsList commands;
+
+        public CommandManager()
+        {
+            commands = new CommandsList(this);
+            Application.Idle += new EventHandler(OnIdle);
+        }
+
+        public CommandsList Commands
+        {
+            get { return commands; }
+        }
+
+        internal void Stop()
+        {
+            Application.Idle -= new EventHandler(OnIdle);
+        }
+
+        private void OnIdle(object sender, EventArgs e)
+        {
+            foreach (Command cmd in commands)
+            {
+                cmd.ProcessUpdates();
+            }
+        }
+
+        public class CommandsList : IEnumerable
+        {
+            private CommandManager manager;
+            private Hashtable commands = new Hashtable();
+            private ArrayList order = new ArrayList();
+
+            internal CommandsList(CommandManager manager)
+            {
+                this.manager = manager;
+            }
+
+            public void Add(Command command)
+            {
+                command.Manager = manager;
+                commands.Add(command.Name, command);
+                order.Add(command);
+            }
+
+            public Command this[string name]
+            {
+                get { return (Command)commands[name]; }
+            }
+
+            public IEnumerator GetEnumerator()
+            {
+                return order.GetEnumerator();
+            }
+        }
+    }
+
+    public class Command
+    {
+        public delegate void ExecuteHandler(Command cmd);
+        public delegate void UpdateHandler(Command cmd);
+
+        private string name;
+        private ExecuteHandler executeHandler;
+        private UpdateHandler updateHandler;
+        private CommandInstanceList instances;
+        private bool enabled = true;
+        private bool check = false;
+        internal CommandManager Manager;
+
+        public Command(string name, ExecuteHandler executeHandler, UpdateHandler updateHandler)
+        {
+            this.name = name;
+            this.executeHandler = executeHandler;
+            this.updateHandler = updateHandler;
+            instances = new CommandInstanceList(this);
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        public CommandInstanceList CommandInstances
+        {
+            get { return instances; }
+        }
+
+        public bool Enabled
+        {
+            get { return enabled; }
+            set
+            {
+                enabled = value;
+                foreach (ToolStripItem item in instances)
+                {
+                    item.Enabled = value;
+                }
+            }
+        }
+
+        public bool Checked
+        {
+            get { return check; }
+            set
+            {
+                check = value;
+                foreach (ToolStripItem item in instances)
+                {
+                    ToolStripButton button = item as ToolStripButton;
+                    if (button != null)
+                    {
+                        button.Checked = value;
+                    }
+                    ToolStripMenuItem menuItem = item as ToolStripMenuItem;
+                    if (menuItem != null)
+                    {
+                        menuItem.Checked = value;
+                    }
+                }
+            }
+        }
+
+        public void Execute()
+        {
+            if (executeHandler != null)
+            {
+                executeHandler(this);
+            }
+        }
+
+        internal void ProcessUpdates()
+        {
+            if (updateHandler != null)
+            {
+                updateHandler(this);
+            }
+        }
+
+        public class CommandInstanceList : IEnumerable
+        {
+            private Command command;
+            private ArrayList items = new ArrayList();
+
+            internal CommandInstanceList(Command command)
+            {
+                this.command = command;
+            }
+
+            public void Add(params ToolStripItem[] instances)
+            {
+                foreach (ToolStripItem item in instances)
+                {
+                    items.Add(item);
+                    item.Click += new EventHandler(OnClick);
+                    // Закрытая форма уничтожает свои элементы: обновление в простое прекращается.
+                    item.Disposed += new EventHandler(OnDisposed);
+                }
+            }
+
+            public IEnumerator GetEnumerator()
+            {
+                return items.GetEnumerator();
+            }
+
+            private void OnClick(object sender, EventArgs e)
+            {
+                command.Execute();
+            }
+
+            private void OnDisposed(object sender, EventArgs e)
+            {
+                if (command.Manager != null)
+                {
+                    command.Manager.Stop();
+                }
+            }
+        }
+    }
+}
