@@ -12,11 +12,11 @@ namespace CommandManagement
     public class CommandManager
     {
         private CommandsList commands;
+        private Form form;
 
         public CommandManager()
         {
             commands = new CommandsList(this);
-            Application.Idle += new EventHandler(OnIdle);
         }
 
         public CommandsList Commands
@@ -24,9 +24,19 @@ namespace CommandManagement
             get { return commands; }
         }
 
-        internal void Stop()
+        /// <summary>
+        /// Обновление идёт, пока показана форма первого экземпляра: до её показа обработчики
+        /// обновления могут обращаться к ещё не созданным частям формы.
+        /// </summary>
+        internal void Watch(ToolStripItem item)
         {
-            Application.Idle -= new EventHandler(OnIdle);
+            if (form != null || item.Owner == null || item.Owner.FindForm() == null)
+            {
+                return;
+            }
+            form = item.Owner.FindForm();
+            form.Shown += delegate { Application.Idle += new EventHandler(OnIdle); };
+            form.FormClosed += delegate { Application.Idle -= new EventHandler(OnIdle); };
         }
 
         private void OnIdle(object sender, EventArgs e)
@@ -165,8 +175,7 @@ namespace CommandManagement
                 {
                     items.Add(item);
                     item.Click += new EventHandler(OnClick);
-                    // Закрытая форма уничтожает свои элементы: обновление в простое прекращается.
-                    item.Disposed += new EventHandler(OnDisposed);
+                    command.Manager.Watch(item);
                 }
             }
 
@@ -178,14 +187,6 @@ namespace CommandManagement
             private void OnClick(object sender, EventArgs e)
             {
                 command.Execute();
-            }
-
-            private void OnDisposed(object sender, EventArgs e)
-            {
-                if (command.Manager != null)
-                {
-                    command.Manager.Stop();
-                }
             }
         }
     }

@@ -206,7 +206,6 @@ namespace WinOxy
             this.tabControl.Location = new System.Drawing.Point(0, 0);
             this.tabControl.Margin = new System.Windows.Forms.Padding(5, 3, 3, 3);
             this.tabControl.Name = "tabControl";
-            this.tabControl.SelectedIndex = 0;
             this.tabControl.Size = new System.Drawing.Size(792, 468);
             this.tabControl.TabIndex = 44;
             this.tabControl.Selected += new System.Windows.Forms.TabControlEventHandler(this.tabControl_Selected);
