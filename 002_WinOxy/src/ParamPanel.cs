@@ -88,7 +88,7 @@ namespace WinOxy
             base.Opacity = Config.OpacityParamPanel / 100.0;
             base.ShowInTaskbar = false;
             base.StartPosition = FormStartPosition.Manual;
-            base.Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - 260, 120);
+            base.Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - 300, 120);
             this.Text = "Пульсоксиметр";
             base.FormClosing += new FormClosingEventHandler(this.ParamPanel_FormClosing);
             base.ResumeLayout(false);

@@ -492,7 +492,10 @@ namespace WinOxy
 
         private void View_Resize(Object sender, System.EventArgs e)
         {
-            plotPerfusion.Width = toolBarPI.Width;
+            // Mono's automatic scaling resizes the view inside InitializeComponent, before the PI
+            // plot exists.
+            if (plotPerfusion != null)
+                plotPerfusion.Width = toolBarPI.Width;
         }
 
         private void View_VisibleChanged(Object sender, System.EventArgs e)

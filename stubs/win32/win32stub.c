@@ -1,0 +1,101 @@
+/*
+ * Plain stand-in for the Windows API functions that WinOxy's Win32.cs imports from User32,
+ * Kernel32 and Gdi32, which do not exist under Mono. WinOxy.exe.config maps those libraries
+ * here (dllmap). Each entry point attaches the calling thread to Mono and hands the call to
+ * the managed half, Win32Stub.dll (Win32Stub.cs, beside this library), which passes the
+ * messages on to Mono's own window system so that they reach the form's WndProc.
+ */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <stdint.h>
+#include <string.h>
+#include <mono/jit/jit.h>
+#include <mono/metadata/assembly.h>
+#include <mono/metadata/object.h>
+#include <mono/metadata/threads.h>
+
+static MonoClass *api;
+
+static MonoClass *get_api(void)
+{
+    mono_thread_attach(mono_get_root_domain());
+    if (api == NULL) {
+        Dl_info info;
+        char path[4096];
+        dladdr((void *)get_api, &info);
+        strncpy(path, info.dli_fname, sizeof(path) - 32);
+        path[sizeof(path) - 32] = 0;
+        char *slash = strrchr(path, '/');
+        strcpy(slash ? slash + 1 : path, "Win32Stub.dll");
+        MonoAssembly *assembly = mono_domain_assembly_open(mono_get_root_domain(), path);
+        api = mono_class_from_name(mono_assembly_get_image(assembly), "Win32Stub", "Api");
+    }
+    return api;
+}
+
+/* Calls Win32Stub.Api.<name> with argc arguments; every such method returns int. */
+static int call(const char *name, int argc, void **args)
+{
+    MonoMethod *method = mono_class_get_method_from_name(get_api(), name, argc);
+    MonoObject *exc = NULL;
+    MonoObject *result = mono_runtime_invoke(method, NULL, args, &exc);
+    if (exc != NULL || result == NULL)
+        return 0;
+    return *(int *)mono_object_unbox(result);
+}
+
+int SendMessage(intptr_t hwnd, unsigned int msg, int wparam, int lparam)
+{
+    void *args[] = { &hwnd, &msg, &wparam, &lparam };
+    return call("SendMessage", 4, args);
+}
+
+int PostMessage(intptr_t hwnd, unsigned int msg, int wparam, int lparam)
+{
+    void *args[] = { &hwnd, &msg, &wparam, &lparam };
+    return call("PostMessage", 4, args);
+}
+
+int GetWindowRect(intptr_t hwnd, intptr_t rect)
+{
+    void *args[] = { &hwnd, &rect };
+    return call("GetWindowRect", 2, args);
+}
+
+intptr_t FindWindow(const char *class_name, const char *window_name)
+{
+    intptr_t name = (intptr_t)window_name;
+    void *args[] = { &name };
+    return call("FindWindow", 1, args);
+}
+
+int GlobalAddAtom(const char *name)
+{
+    intptr_t text = (intptr_t)name;
+    void *args[] = { &text };
+    return call("GlobalAddAtom", 1, args);
+}
+
+int GlobalGetAtomName(int atom, char *buffer, int size)
+{
+    intptr_t text = (intptr_t)buffer;
+    void *args[] = { &atom, &text, &size };
+    return call("GlobalGetAtomName", 3, args);
+}
+
+int GlobalDeleteAtom(int atom)
+{
+    void *args[] = { &atom };
+    return call("GlobalDeleteAtom", 1, args);
+}
+
+/* GDI: the window picture comes from the managed bitmap handles; nothing to select or free. */
+intptr_t SelectObject(intptr_t dc, intptr_t object)
+{
+    return object;
+}
+
+int DeleteObject(intptr_t object)
+{
+    return 1;
+}
