@@ -15,6 +15,7 @@
  * Each command received is logged on standard output.
  */
 #define _GNU_SOURCE
+#include <errno.h>
 #include <fcntl.h>
 #include <math.h>
 #include <stdint.h>
@@ -77,8 +78,8 @@ static void send_frame(const unsigned char *payload, int length)
     t[4] = 0x04;
     t[5] = 0xC6;
     t[0] = control_sum(t + 1, 5);
-    if (write(master, frame, length + 6) < 0)
-        perror("write");
+    if (write(master, frame, length + 6) < 0 && errno != EAGAIN)
+        perror("write");         /* a full terminal (nobody reading) drops the frame */
 }
 
 static void send_word(int word)

@@ -10,16 +10,23 @@
 #include <stdint.h>
 #include <string.h>
 #include <mono/jit/jit.h>
+#include <mono/metadata/appdomain.h>
 #include <mono/metadata/assembly.h>
 #include <mono/metadata/object.h>
 #include <mono/metadata/threads.h>
 
 static MonoClass *api;
+static MonoDomain *api_domain;
 
+/* The managed half is loaded into the calling thread's application domain, where its forms are. */
 static MonoClass *get_api(void)
 {
-    mono_thread_attach(mono_get_root_domain());
-    if (api == NULL) {
+    MonoDomain *domain = mono_domain_get();
+    if (domain == NULL) {
+        domain = mono_get_root_domain();
+        mono_thread_attach(domain);
+    }
+    if (api == NULL || api_domain != domain) {
         Dl_info info;
         char path[4096];
         dladdr((void *)get_api, &info);
@@ -27,8 +34,9 @@ static MonoClass *get_api(void)
         path[sizeof(path) - 32] = 0;
         char *slash = strrchr(path, '/');
         strcpy(slash ? slash + 1 : path, "Win32Stub.dll");
-        MonoAssembly *assembly = mono_domain_assembly_open(mono_get_root_domain(), path);
+        MonoAssembly *assembly = mono_domain_assembly_open(domain, path);
         api = mono_class_from_name(mono_assembly_get_image(assembly), "Win32Stub", "Api");
+        api_domain = domain;
     }
     return api;
 }

@@ -20,7 +20,7 @@ namespace OxyTests
     static class Ui
     {
         private static readonly List<KeyValuePair<Type, Action<Form>>> answers = new List<KeyValuePair<Type, Action<Form>>>();
-        private static System.Windows.Forms.Timer timer;
+        private static bool answering;
 
         /// <summary>Texts of the message boxes shown since the last Install.</summary>
         internal static readonly List<string> Messages = new List<string>();
@@ -60,12 +60,11 @@ namespace OxyTests
             Messages.Clear();
             answers.Clear();
             MessageAnswer = "Yes";
-            if (timer == null)
+            if (!answering)
             {
-                timer = new System.Windows.Forms.Timer();
-                timer.Interval = 50;
-                timer.Tick += delegate { answer(); };
-                timer.Start();
+                // Modal loops raise Idle when their queue is empty: dialogs are answered there.
+                Application.Idle += delegate { answer(); };
+                answering = true;
             }
         }
 
@@ -107,6 +106,7 @@ namespace OxyTests
             while (sw.ElapsedMilliseconds < ms)
             {
                 Application.DoEvents();
+                answer();
                 if (until())
                 {
                     return true;
