@@ -1984,16 +1984,15 @@ namespace WinOxy
                     {
                         // Get DateTime from first pocket
                         byte[] arrTime = new byte[4];
-                        // Bytes 2-5 hold the start as a seconds count, read with BitConverter (low
-                        // byte first) and added to new DateTime().AddYears(2000). Byte 7 is the
-                        // trend interval.
+                        // Bytes 2-5 hold the start as seconds since 2000-01-01, read with
+                        // BitConverter (low byte first). Byte 7 is the trend interval.
                         arrTime[0] = trendsPocket[2];
                         arrTime[1] = trendsPocket[3];
                         arrTime[2] = trendsPocket[4];
                         arrTime[3] = trendsPocket[5];
                         int datetime = BitConverter.ToInt32(arrTime, 0);
                         System.DateTime dateZeroPoint = new System.DateTime();
-                        dateZeroPoint = dateZeroPoint.AddYears(2000);
+                        dateZeroPoint = dateZeroPoint.AddYears(1999);
                         dateZeroPoint = dateZeroPoint.AddSeconds(datetime);
                         doc.Investigation.InvDateTime = dateZeroPoint;
 

@@ -82,11 +82,13 @@ DWORD FT_Close(void *handle)
     return FT_OK;
 }
 
+/* Written bytes are with the device at once: only the receive queue has anything to drop. */
 DWORD FT_Purge(void *handle, DWORD mask)
 {
     if (handle == NULL)
         return FT_INVALID_HANDLE;
-    tcflush(FD(handle), (mask & 1) && (mask & 2) ? TCIOFLUSH : (mask & 1) ? TCIFLUSH : TCOFLUSH);
+    if (mask & 1)
+        tcflush(FD(handle), TCIFLUSH);
     return FT_OK;
 }
 

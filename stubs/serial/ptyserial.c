@@ -2,7 +2,9 @@
  * Stand-in for a serial line (LD_PRELOAD): Mono's SerialPort sets the modem lines (DTR, RTS)
  * with ioctls that a pseudo-terminal refuses with ENOTTY, so it cannot open the device
  * stand-in's pty. When the real ioctl fails that way for a modem-line request, this keeps the
- * lines itself for that descriptor and succeeds; every other call goes to the real ioctl.
+ * lines itself for that descriptor and succeeds. Bytes written to a line are on the wire at
+ * once, so a flush of the output queue drops nothing (a flush of both flushes the input
+ * queue). Every other call goes to the real ioctl.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -10,6 +12,7 @@
 #include <stddef.h>
 #include <stdarg.h>
 #include <sys/ioctl.h>
+#include <termios.h>
 
 #define MAX_FD 1024
 static int modem_lines[MAX_FD];
@@ -34,4 +37,14 @@ int ioctl(int fd, unsigned long request, ...)
         }
     }
     return result;
+}
+
+int tcflush(int fd, int queue)
+{
+    static int (*real_tcflush)(int, int);
+    if (real_tcflush == NULL)
+        real_tcflush = (int (*)(int, int))dlsym(RTLD_NEXT, "tcflush");
+    if (queue == TCOFLUSH)
+        return 0;
+    return real_tcflush(fd, queue == TCIOFLUSH ? TCIFLUSH : queue);
 }

@@ -100,6 +100,27 @@ namespace OxyTests
             answers.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => act((T)f)));
         }
 
+        /// <summary>
+        /// A private field of the form, e.g. a menu item or a dialog.
+        /// </summary>
+        internal static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Clicks a menu item or toolbar button of the form, as the user would.
+        /// </summary>
+        internal static void Click(object owner, string item)
+        {
+            Field<ToolStripItem>(owner, item).PerformClick();
+        }
+
+        internal static void ClickButton(Control owner, string text)
+        {
+            owner.Controls.OfType<Button>().First(b => b.Text == text).PerformClick();
+        }
+
         internal static bool Pump(Func<bool> until, int ms = 10000)
         {
             Stopwatch sw = Stopwatch.StartNew();

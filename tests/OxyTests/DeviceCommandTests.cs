@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using WinOxy;
+using Xunit;
+
+namespace OxyTests
+{
+    public class DeviceCommandTests
+    {
+        [Fact]
+        public void SyncTimeSendsSecondsSince2000()
+        {
+            using (Device device = new Device())
+            {
+                Ui.Install(device.Port);
+                OxyMainFrm frm = Ui.Start();
+                frm.ItemCommandSyncTime(null);
+                Assert.True(Ui.Pump(() => device.Has("clock "), 3000));
+                long sent = long.Parse(device.Log.First(l => l.StartsWith("clock ")).Substring(6));
+                long expected = (long)(DateTime.Now - new DateTime(2000, 1, 1)).TotalSeconds;
+                Assert.InRange(sent, expected - 5, expected);
+                Assert.Null(frm.io);
+                Ui.Close(frm);
+            }
+        }
+
+        [Fact]
+        public void SoundRestartAndPowerOffReachTheDevice()
+        {
+            using (Device device = new Device())
+            {
+                Ui.Install(device.Port);
+                OxyMainFrm frm = Ui.Start();
+                frm.ItemCommandMonitor(null);
+                Ui.Click(frm, "soundMenuItem");
+                Ui.Click(frm, "restartMenuItem");
+                Assert.True(Ui.Pump(() => device.Has("command EC 01") && device.Has("command CF FF"), 3000));
+                Assert.True(Ui.Pump(() => Ui.Field<ToolStripItem>(frm, "statusLabelDevice").Text.Contains("Рестарт"), 3000));
+                Ui.Click(frm, "powerOffMenuItem");
+                Assert.True(Ui.Pump(() => device.Has("command EC 80"), 3000));
+                Assert.Null(frm.GetActiveView());
+                Assert.Contains("Питание выключено", Ui.Field<ToolStripItem>(frm, "statusLabelDevice").Text);
+                Ui.Close(frm);
+            }
+        }
+
+        [Fact]
+        public void LoadsPickedTrendBlocksAsATrendsOnlyStudyAndClearsThem()
+        {
+            using (Device device = new Device())
+            {
+                Ui.Pump(() => false, 3500);
+                device.Tell("block");
+                Ui.Pump(() => false, 2500);
+                Ui.Install(device.Port);
+                OxyMainFrm frm = Ui.Start();
+                LoadTrendsDlg dlg = Ui.Field<LoadTrendsDlg>(frm, "loadTrendsDlg");
+                Ui.OnDialog<LoadTrendsDlg>(d =>
+                {
+                    Ui.Pump(() => d.Controls.OfType<Button>().First(b => b.Text == "ОК").Enabled, 5000);
+                    d.checkedListBox.SetItemChecked(0, false);
+                    Ui.ClickButton(d, "ОК");
+                });
+                frm.ItemCommandLoadTrends(null);
+                Assert.Equal(2, dlg.trendsList.Count);
+                byte[] second = (byte[])dlg.trendsList[1];
+                Document doc = frm.GetCurrentDocument();
+                Assert.True(doc.Header.IsOnlyTrends);
+                Assert.Equal(4, doc.Montage.ViewMode);
+                Assert.Equal((second.Length - 8) / 4, doc.Trends.Count);
+                Assert.Equal(97, ((OxyTrend)doc.Trends[0]).SaturValue);
+                Assert.Equal(new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToInt32(second, 2)), doc.Investigation.InvDateTime);
+                Assert.Null(frm.io);
+
+                frm.ItemCommandClearTrends(null);
+                Assert.Contains("Тренды были удалены из памяти прибора.", Ui.Messages);
+                Ui.OnDialog<LoadTrendsDlg>(d =>
+                {
+                    Ui.Pump(() => d.Controls.OfType<Button>().First(b => b.Text == "ОК").Enabled, 5000);
+                    Ui.ClickButton(d, "ОК");
+                });
+                frm.ItemCommandLoadTrends(null);
+                Assert.Empty(dlg.trendsList);
+                Ui.Close(frm);
+            }
+        }
+
+        [Fact]
+        public void DeviceInformationShowsCountersAndProgramData()
+        {
+            using (Device device = new Device())
+            {
+                Ui.Install(device.Port);
+                OxyMainFrm frm = Ui.Start();
+                string[] shown = null;
+                Ui.OnDialog<DeviceInfoDlg>(d =>
+                {
+                    Ui.Pump(() => d.Controls.OfType<Label>().Any(l => l.Text == "ATmega64"), 5000);
+                    shown = d.Controls.OfType<Label>().Select(l => l.Text).ToArray();
+                    d.DialogResult = DialogResult.OK;
+                });
+                Ui.Click(frm, "deviceInfoMenuItem");
+                Assert.Contains("1337", shown);
+                Assert.Contains("1.2.34", shown);
+                Assert.Contains("Dec 14 2026 ", shown);
+                Assert.Contains("0 ч 0 мин", shown);
+                Ui.Close(frm);
+            }
+        }
+
+        [Fact]
+        public void AutoDetectPassesOverASilentPortAndFindsTheDevice()
+        {
+            using (Device silent = new Device("/dev/ttyUSB6"))
+            {
+                silent.Tell("silent");
+                Ui.Install(silent.Port);
+                Environment.SetEnvironmentVariable("OXY_DEVICE", null);
+                OxyMainFrm frm = Ui.Start();
+                Assert.Equal("", frm.AutoFindDevice());
+                Assert.True(silent.Has("command CF 00"));
+                using (Device device = new Device())
+                {
+                    Assert.Equal("/dev/ttyUSB7", frm.AutoFindDevice());
+                    Assert.False(Config.IsFindingDevices);
+                    Assert.Null(frm.io);
+                }
+                Ui.Close(frm);
+            }
+        }
+
+        [Fact]
+        public void DeviceStatusAndSilenceShowTheirNotices()
+        {
+            using (Device device = new Device())
+            {
+                Ui.Install(device.Port);
+                OxyMainFrm frm = Ui.Start();
+                Config.NoSoundError = true;
+                frm.ItemCommandMonitor(null);
+                MessageDlg notice = Ui.Field<MessageDlg>(frm, "messageDlg");
+                device.Tell("nosensor");
+                Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.StartsWith("Отсутствует или неисправен датчик"), 4000));
+                Assert.Contains("Нет датчика", Ui.Field<ToolStripItem>(frm, "statusLabelDevice").Text);
+                device.Tell("ok");
+                Assert.True(Ui.Pump(() => !notice.Visible, 4000));
+                device.Tell("battery10");
+                Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.Contains("Низкий заряд"), 4000));
+                device.Tell("silent");
+                Assert.True(Ui.Pump(() => notice.Controls.OfType<Label>().Single().Text.StartsWith("Нет данных"), 6000));
+                Ui.ClickButton(notice, "ОК");
+                Assert.False(notice.Visible);
+                Ui.Close(frm);
+            }
+        }
+    }
+}
