@@ -1220,12 +1220,11 @@ namespace WinOxy
                                     strLine += ((frag.StartTime + n) * (1000 / doc.Header.SamplingRate)).ToString();
                                     strLine += separator;
                                 }
-                                // Only the first four channels are exported. Adding 2048 shifts
-                                // the signed samples to 0-4095: -2048 prints 0 and 2047 prints
-                                // 4095.
+                                // Only the first four channels are exported, as the device sent
+                                // them (0-4095).
                                 for (int j = 0; j < 4; j++)
                                 {
-                                    strLine += (dataBuf[n, j] - -2048).ToString();
+                                    strLine += dataBuf[n, j].ToString();
                                     if (j < 3)
                                     {
                                         strLine += separator;

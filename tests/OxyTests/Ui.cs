@@ -113,7 +113,16 @@ namespace OxyTests
         /// </summary>
         internal static void Click(object owner, string item)
         {
+            Idle();
             Field<ToolStripItem>(owner, item).PerformClick();
+        }
+
+        /// <summary>
+        /// The application goes idle, as between two user actions (DoEvents does not raise Idle).
+        /// </summary>
+        internal static void Idle()
+        {
+            typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { EventArgs.Empty });
         }
 
         internal static void ClickButton(Control owner, string text)
