@@ -18,5 +18,5 @@ if [ ! -e "$OXY_DEVICE" ]; then
     "$here/build/oxydevice" "$OXY_DEVICE" > /tmp/oxydevice.log &
     sleep 0.5
 fi
-export PATH="$here/desktop:$PATH" MONO_IOMAP=all LD_PRELOAD="$here/build/libptyserial.so"
+export PATH="$here/desktop:$PATH" MONO_IOMAP=all LD_PRELOAD="$here/build/libptyserial.so $here/build/libdesktop.so"
 exec mono "$here/../002_WinOxy/bin/Debug/net48/WinOxy.exe" "$@"

@@ -1,0 +1,116 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using WinOxy;
+using Xunit;
+
+namespace OxyTests
+{
+    public class WindowTests
+    {
+        [Fact]
+        public void ExitAsksWhenAStudyIsOpenAndCloses()
+        {
+            Ui.Install("USB");
+            OxyMainFrm frm = Ui.Start(2, StartTests.MakeStudy("Ivanov"));
+            bool about = false;
+            Ui.OnDialog<AboutDlg>(d => { about = true; d.DialogResult = DialogResult.OK; });
+            Ui.Click(frm, "aboutMenuItem");
+            Assert.True(about);
+
+            string question = null;
+            Ui.OnDialog<ExitDlg>(d => { question = Ui.Field<Label>(d, "labelText").Text; Ui.ClickButton(d, "ОК"); });
+            Ui.Click(frm, "exitMenuItem");
+            Assert.True(Ui.Pump(() => frm.IsDisposed, 5000));
+            Assert.Equal("Закончить работу с программой?", question);
+            frm.paramPanel.Dispose();
+        }
+
+        private static string clipboardTargets()
+        {
+            System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("xclip", "-selection clipboard -t TARGETS -o");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            System.Threading.Tasks.Task<string> read = System.Diagnostics.Process.Start(psi).StandardOutput.ReadToEndAsync();
+            Ui.Pump(() => read.IsCompleted, 5000);
+            return read.Result;
+        }
+
+        [Fact]
+        public void CopyPutsAPictureOfTheViewOnTheClipboard()
+        {
+            Ui.Install("USB");
+            OxyMainFrm frm = Ui.Start(2, StartTests.MakeStudy("Ivanov"));
+            WinOxy.View view = frm.GetActiveView();
+            Assert.Equal(view.Size, Win32.GetImageFromHwnd(view.Handle, true).Size);
+            Assert.DoesNotContain("PIXMAP", clipboardTargets());
+            Ui.Click(frm, "copyMenuItem");
+            Assert.Contains("PIXMAP", clipboardTargets());
+            Ui.Close(frm);
+        }
+
+        [Fact]
+        public void AnAtomFromASecondStartOpensTheStudy()
+        {
+            Ui.Install("USB");
+            OxyMainFrm frm = Ui.Start();
+            string study = StartTests.MakeStudy("Ivanov");
+            int atom = Win32.GlobalAddAtom(study);
+            Win32.PostMessage(frm.Handle, Win32.WM_USER_ATOM, atom, 0);
+            Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 3000));
+            Assert.Equal("Ivanov", frm.GetCurrentDocument().GetPatientName());
+            Assert.Equal(0, Win32.GlobalGetAtomName(atom, new StringBuilder(255), 255));
+            Ui.Close(frm);
+        }
+
+        [Fact]
+        public void ConclusionFromTheTemplateGetsThePatientCard()
+        {
+            string opened = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("OXY_OPENED_LOG", opened);
+            Environment.SetEnvironmentVariable("PATH", Ui.RepoPath("stubs/desktop") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            string template = Path.Combine(Application.StartupPath, "Template.doc");
+            File.Delete(template);
+            Ui.Install("USB");
+            string study = StartTests.MakeStudy("Ivanov");
+            string conclusion = study.Substring(0, study.Length - 4) + ".doc";
+            OxyMainFrm frm = Ui.Start(2, study);
+
+            Ui.Click(frm, "conclusionTemplateMenuItem");
+            Assert.True(File.Exists(template));
+            Ui.Click(frm, "conclusionNewMenuItem");
+            Assert.True(File.Exists(conclusion));
+            Ui.Click(frm, "conclusionAddPatientMenuItem");
+            string card = File.ReadAllText(conclusion);
+            Assert.Contains("ФИО: Ivanov\r\n", card);
+            Assert.Contains("Дата рождения: 17.05.1970\r\n", card);
+            Assert.Contains("Дата обследования: 01.12.2026 ", card);
+            Ui.Click(frm, "conclusionOpenMenuItem");
+            Assert.True(Ui.Pump(() => File.ReadAllLines(opened).Contains(conclusion), 3000));
+            Assert.Empty(Ui.Messages.Where(m => m.Contains("Exception")));
+            Ui.Close(frm);
+        }
+
+        [Fact]
+        public void DatabaseButtonStartsTheDatabaseWhenInstalled()
+        {
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("OXY_MDB_LOG", log);
+            Ui.Install("USB", Ui.RepoPath("stubs/mdb") + "/");
+            OxyMainFrm frm = Ui.Start();
+            Ui.Click(frm, "databaseToolButton");
+            Assert.True(Ui.Pump(() => File.ReadAllText(log).Contains("mdb started"), 3000));
+            Ui.Close(frm);
+
+            Ui.Install("USB");
+            frm = Ui.Start();
+            Ui.Idle();
+            Assert.False(Ui.Field<ToolStripItem>(frm, "databaseToolButton").Enabled);
+            Ui.Close(frm);
+        }
+    }
+}
