@@ -32,6 +32,15 @@ namespace WinOxy
         public static extern int GlobalAddAtom([MarshalAs(UnmanagedType.LPTStr)] string lpString);
         [DllImport("Kernel32.dll")]
         public static extern int GlobalDeleteAtom(int atom);
+
+        /// <summary>
+        /// Calls lpEnumFunc for each top-level window until it returns false.
+        /// </summary>
+        public delegate bool EnumWindowsProc(IntPtr hWnd, int lParam);
+        [DllImport("User32.dll")]
+        public static extern bool EnumWindows(EnumWindowsProc lpEnumFunc, int lParam);
+        [DllImport("User32.dll", CharSet = CharSet.Auto)]
+        public static extern int GetWindowText(IntPtr hWnd, [MarshalAs(UnmanagedType.LPTStr)] System.Text.StringBuilder lpString, int nMaxCount);
         /// <summary>
         /// nSize counts characters, so it must not exceed the StringBuilder's capacity. The return
         /// value is the number of characters copied, or 0 on failure.

@@ -3,6 +3,10 @@
 // the form's WndProc: PostMessage queues and returns; SendMessage from another thread waits,
 // through Control.Invoke, until the window has handled the message, as on Windows. Global
 // atoms are kept as files in a folder of the temp directory, so other processes see them.
+// Windows of other processes are reached through the X server: EnumWindows lists the top-level
+// windows (by the handle Mono gives a form, the client window inside), GetWindowText reads
+// their names, and PostMessage to such a window sends the client message that Mono's own
+// PostMessage uses, so it reaches that form's WndProc.
 using System;
 using System.Drawing;
 using System.IO;
@@ -41,6 +45,10 @@ namespace Win32Stub
 
         public static int PostMessage(IntPtr hWnd, int msg, int wParam, int lParam)
         {
+            if (Control.FromHandle(hWnd) == null)
+            {
+                return postToOtherProcess(hWnd, msg, wParam, lParam);
+            }
             MethodInfo post = xplatUI.GetMethod("PostMessage", statics, null, messageArgs, null);
             return (bool)post.Invoke(null, message(hWnd, msg, wParam, lParam)) ? 1 : 0;
         }
@@ -63,10 +71,136 @@ namespace Win32Stub
             return 1;
         }
 
-        public static int FindWindow(IntPtr windowName)
+        private delegate int EnumWindowsProc(IntPtr hWnd, int lParam);
+
+        public static int EnumWindows(IntPtr callback, int lParam)
         {
-            return 0;
+            // Mono gives back the caller's own delegate when the pointer came from one.
+            Delegate proc = Marshal.GetDelegateForFunctionPointer(callback, typeof(EnumWindowsProc));
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero)
+            {
+                return 0;
+            }
+            try
+            {
+                foreach (IntPtr top in children(display, XDefaultRootWindow(display)))
+                {
+                    IntPtr[] inner = children(display, top);
+                    if (inner.Length > 0 && !Convert.ToBoolean(proc.DynamicInvoke(inner[0], lParam)))
+                    {
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                XCloseDisplay(display);
+            }
+            return 1;
         }
+
+        /// <summary>
+        /// The name of the top-level window that holds this client window.
+        /// </summary>
+        public static int GetWindowText(IntPtr hWnd, IntPtr buffer, int size)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero || size <= 0)
+            {
+                return 0;
+            }
+            string text = "";
+            IntPtr root, parent, list, name;
+            int count;
+            if (XQueryTree(display, hWnd, out root, out parent, out list, out count) != 0)
+            {
+                XFree(list);
+                if (XFetchName(display, parent, out name) != 0 && name != IntPtr.Zero)
+                {
+                    text = Marshal.PtrToStringAnsi(name);
+                    XFree(name);
+                }
+            }
+            XCloseDisplay(display);
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            int length = Math.Min(bytes.Length, size - 1);
+            Marshal.Copy(bytes, 0, buffer, length);
+            Marshal.WriteByte(buffer, length, 0);
+            return length;
+        }
+
+        private static IntPtr[] children(IntPtr display, IntPtr window)
+        {
+            IntPtr root, parent, list;
+            int count;
+            if (XQueryTree(display, window, out root, out parent, out list, out count) == 0)
+            {
+                return new IntPtr[0];
+            }
+            IntPtr[] result = new IntPtr[count];
+            if (count > 0)
+            {
+                Marshal.Copy(list, result, 0, count);
+                XFree(list);
+            }
+            return result;
+        }
+
+        private static int postToOtherProcess(IntPtr hWnd, int msg, int wParam, int lParam)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero)
+            {
+                return 0;
+            }
+            XClientMessageEvent ev = new XClientMessageEvent();
+            ev.type = 33;   // ClientMessage
+            ev.display = display;
+            ev.window = hWnd;
+            ev.message_type = XInternAtom(display, "_SWF_PostMessageAtom", false);
+            ev.format = 32;
+            ev.ptr1 = hWnd;
+            ev.ptr2 = (IntPtr)msg;
+            ev.ptr3 = (IntPtr)wParam;
+            ev.ptr4 = (IntPtr)lParam;
+            int sent = XSendEvent(display, hWnd, false, IntPtr.Zero, ref ev);
+            XFlush(display);
+            XCloseDisplay(display);
+            return sent != 0 ? 1 : 0;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XClientMessageEvent
+        {
+            public int type;
+            public IntPtr serial;
+            public int send_event;
+            public IntPtr display;
+            public IntPtr window;
+            public IntPtr message_type;
+            public int format;
+            public IntPtr ptr1, ptr2, ptr3, ptr4, ptr5;
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")]
+        private static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")]
+        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+        [DllImport("libX11.so.6")]
+        private static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+        [DllImport("libX11.so.6")]
+        private static extern int XFree(IntPtr data);
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")]
+        private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent ev);
+        [DllImport("libX11.so.6")]
+        private static extern int XFlush(IntPtr display);
 
         public static int GlobalAddAtom(IntPtr name)
         {

@@ -70,11 +70,17 @@ int GetWindowRect(intptr_t hwnd, intptr_t rect)
     return call("GetWindowRect", 2, args);
 }
 
-intptr_t FindWindow(const char *class_name, const char *window_name)
+int EnumWindows(intptr_t callback, int lparam)
 {
-    intptr_t name = (intptr_t)window_name;
-    void *args[] = { &name };
-    return call("FindWindow", 1, args);
+    void *args[] = { &callback, &lparam };
+    return call("EnumWindows", 2, args);
+}
+
+int GetWindowText(intptr_t hwnd, char *buffer, int size)
+{
+    intptr_t text = (intptr_t)buffer;
+    void *args[] = { &hwnd, &text, &size };
+    return call("GetWindowText", 3, args);
 }
 
 int GlobalAddAtom(const char *name)

@@ -54,16 +54,19 @@ namespace OxyTests
         }
 
         [Fact]
-        public void AnAtomFromASecondStartOpensTheStudy()
+        public void ASecondStartHandsItsStudyToTheRunningWindow()
         {
             Ui.Install("USB");
             OxyMainFrm frm = Ui.Start();
             string study = StartTests.MakeStudy("Ivanov");
-            int atom = Win32.GlobalAddAtom(study);
-            Win32.PostMessage(frm.Handle, Win32.WM_USER_ATOM, atom, 0);
-            Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 3000));
+            System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + typeof(OxyMainFrm).Assembly.Location + "\" \"" + study + "\"");
+            psi.UseShellExecute = false;
+            System.Diagnostics.Process second = System.Diagnostics.Process.Start(psi);
+            Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 15000));
+            Assert.True(second.WaitForExit(5000));
             Assert.Equal("Ivanov", frm.GetCurrentDocument().GetPatientName());
-            Assert.Equal(0, Win32.GlobalGetAtomName(atom, new StringBuilder(255), 255));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Path.GetTempPath(), "win32stub-atoms")));
             Ui.Close(frm);
         }
 
