@@ -1,0 +1,69 @@
+using System.Windows.Forms;
+using CommandManagement;
+using WinOxy;
+using Xunit;
+
+namespace OxyTests
+{
+    public class RuleTests
+    {
+        [Fact]
+        public void PanelRaisesAnAlarmOutsideTheLimitsOnlyWhenItIsOn()
+        {
+            Ui.Install("USB");
+            OxyMainFrm frm = Ui.Start();
+            ParamPanel panel = frm.paramPanel;
+            Config.PulseDownAlarm = 55;
+            Config.PulseUpAlarm = 110;
+            Config.SaturDownAlarm = 85;
+            Config.SaturUpAlarm = 99;
+            Config.PulseAlarm = true;
+            Config.SaturAlarm = true;
+            Config.NoSoundError = false;
+
+            panel.ShowCurrentPulse(111);
+            panel.ShowCurrentSatur(84);
+            Assert.True(panel.alarms.pulseAlarm && panel.alarms.soundPulseAlarm);
+            Assert.True(panel.alarms.saturAlarm);
+            panel.ShowCurrentPulse(110);
+            panel.ShowCurrentSatur(85);
+            Assert.False(panel.alarms.pulseAlarm || panel.alarms.saturAlarm);
+
+            Config.NoSoundError = true;
+            panel.ShowCurrentPulse(54);
+            Assert.True(panel.alarms.pulseAlarm);
+            Assert.False(panel.alarms.soundPulseAlarm);
+            Config.PulseAlarm = false;
+            panel.ShowCurrentPulse(200);
+            Assert.False(panel.alarms.pulseAlarm);
+            panel.Clear(true);
+            Assert.False(panel.alarms.saturAlarm);
+            Config.PulseAlarm = true;
+            Config.NoSoundError = false;
+            Ui.Close(frm);
+        }
+
+        [Fact]
+        public void CommandsFollowTheirUpdateHandlersAndRunOnClick()
+        {
+            ToolStripButton button = new ToolStripButton();
+            ToolStripMenuItem item = new ToolStripMenuItem();
+            int runs = 0;
+            bool enabled = false;
+            CommandManager manager = new CommandManager();
+            manager.Commands.Add(new Command("Run", c => runs++, c => { c.Enabled = enabled; c.Checked = runs > 0; }));
+            manager.Commands["Run"].CommandInstances.Add(button, item);
+            foreach (Command c in manager.Commands)
+            {
+                c.ProcessUpdates();
+            }
+            Assert.False(button.Enabled || item.Enabled);
+            enabled = true;
+            manager.Commands["Run"].ProcessUpdates();
+            item.PerformClick();
+            manager.Commands["Run"].ProcessUpdates();
+            Assert.Equal(1, runs);
+            Assert.True(button.Enabled && button.Checked && item.Checked);
+        }
+    }
+}
