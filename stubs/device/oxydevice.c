@@ -21,6 +21,7 @@
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
+#include <signal.h>
 #include <string.h>
 #include <sys/select.h>
 #include <sys/stat.h>
@@ -304,9 +305,20 @@ static void stream(double t)
     }
 }
 
+static const char *link_path;
+
+static void remove_link(int sig)
+{
+    unlink(link_path);          /* the port goes away with the device */
+    _exit(0);
+}
+
 int main(int argc, char **argv)
 {
     const char *link = argc > 1 ? argv[1] : "/dev/ttyUSB7";
+    link_path = link;
+    signal(SIGTERM, remove_link);
+    signal(SIGINT, remove_link);
     if (argc > 2)
         interval = atoi(argv[2]);
     master = posix_openpt(O_RDWR | O_NOCTTY);

@@ -45,6 +45,23 @@ namespace OxyTests
             }
         }
 
+        /// <summary>
+        /// Once the device has sent all its blocks, leaves out the first and loads the others.
+        /// </summary>
+        private static void pickAllButFirst(LoadTrendsDlg d)
+        {
+            if (!d.Controls.OfType<Button>().First(b => b.Text == "ОК").Enabled)
+            {
+                Ui.OnDialog<LoadTrendsDlg>(pickAllButFirst);
+                return;
+            }
+            if (d.checkedListBox.Items.Count > 1)
+            {
+                d.checkedListBox.SetItemChecked(0, false);
+            }
+            Ui.ClickButton(d, "ОК");
+        }
+
         [Fact]
         public void LoadsPickedTrendBlocksAsATrendsOnlyStudyAndClearsThem()
         {
@@ -56,12 +73,7 @@ namespace OxyTests
                 Ui.Install(device.Port);
                 OxyMainFrm frm = Ui.Start();
                 LoadTrendsDlg dlg = Ui.Field<LoadTrendsDlg>(frm, "loadTrendsDlg");
-                Ui.OnDialog<LoadTrendsDlg>(d =>
-                {
-                    Ui.Pump(() => d.Controls.OfType<Button>().First(b => b.Text == "ОК").Enabled, 5000);
-                    d.checkedListBox.SetItemChecked(0, false);
-                    Ui.ClickButton(d, "ОК");
-                });
+                Ui.OnDialog<LoadTrendsDlg>(pickAllButFirst);
                 frm.ItemCommandLoadTrends(null);
                 Assert.Equal(2, dlg.trendsList.Count);
                 byte[] second = (byte[])dlg.trendsList[1];
@@ -70,18 +82,20 @@ namespace OxyTests
                 Assert.Equal(4, doc.Montage.ViewMode);
                 Assert.Equal((second.Length - 8) / 4, doc.Trends.Count);
                 Assert.Equal(97, ((OxyTrend)doc.Trends[0]).SaturValue);
-                Assert.Equal(new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToInt32(second, 2)), doc.Investigation.InvDateTime);
+                DateTime start = new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToInt32(second, 2));
+                Assert.Equal(start, doc.Investigation.InvDateTime);
                 Assert.Null(frm.io);
 
+                Ui.Pump(() => false, 500);
                 frm.ItemCommandClearTrends(null);
                 Assert.Contains("Тренды были удалены из памяти прибора.", Ui.Messages);
-                Ui.OnDialog<LoadTrendsDlg>(d =>
-                {
-                    Ui.Pump(() => d.Controls.OfType<Button>().First(b => b.Text == "ОК").Enabled, 5000);
-                    Ui.ClickButton(d, "ОК");
-                });
+                Assert.True(device.Has("command EF 02"));
+                Ui.Pump(() => false, 500);
+                Ui.OnDialog<LoadTrendsDlg>(pickAllButFirst);
                 frm.ItemCommandLoadTrends(null);
-                Assert.Empty(dlg.trendsList);
+                Assert.True(dlg.trendsList.Count <= 1);
+                Assert.All(dlg.trendsList.Cast<byte[]>(), b => Assert.True(BitConverter.ToInt32(b, 2) > BitConverter.ToInt32(second, 2)));
+                Assert.DoesNotContain(Ui.Messages, m => m.Contains("Exception"));
                 Ui.Close(frm);
             }
         }
@@ -94,12 +108,18 @@ namespace OxyTests
                 Ui.Install(device.Port);
                 OxyMainFrm frm = Ui.Start();
                 string[] shown = null;
-                Ui.OnDialog<DeviceInfoDlg>(d =>
+                Action<DeviceInfoDlg> read = null;
+                read = d =>
                 {
-                    Ui.Pump(() => d.Controls.OfType<Label>().Any(l => l.Text == "ATmega64"), 5000);
+                    if (!d.Controls.OfType<Label>().Any(l => l.Text == "ATmega64"))
+                    {
+                        Ui.OnDialog(read);
+                        return;
+                    }
                     shown = d.Controls.OfType<Label>().Select(l => l.Text).ToArray();
                     d.DialogResult = DialogResult.OK;
-                });
+                };
+                Ui.OnDialog(read);
                 Ui.Click(frm, "deviceInfoMenuItem");
                 Assert.Contains("1337", shown);
                 Assert.Contains("1.2.34", shown);

@@ -224,6 +224,7 @@ namespace OxyTests
                 process.Kill();
             }
             process.WaitForExit();
+            File.Delete(Port);
         }
     }
 }

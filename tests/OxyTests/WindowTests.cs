@@ -94,7 +94,7 @@ namespace OxyTests
             Assert.Contains("Дата обследования: 01.12.2026 ", card);
             Ui.Click(frm, "conclusionOpenMenuItem");
             Assert.True(Ui.Pump(() => File.ReadAllLines(opened).Contains(conclusion), 3000));
-            Assert.Empty(Ui.Messages.Where(m => m.Contains("Exception")));
+            Assert.DoesNotContain(Ui.Messages, m => m.Contains("Exception"));
             Ui.Close(frm);
         }
 
