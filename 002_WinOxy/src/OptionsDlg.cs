@@ -78,7 +78,7 @@ namespace WinOxy
             this.checkSaveTrends = addCheck(pageCommon, "Сохранять тренды", Config.SaveTrends);
             this.checkSaveOxyData = addCheck(pageCommon, "Сохранять пульсоксиграмму", Config.SaveOxyData);
             this.comboParamPanelShow = addCombo(pageCommon, "Панель параметров", Config.ParamPanelShow, panelShow);
-            this.comboPerfusionPanelShow = addCombo(pageCommon, "Панель ПИ", Config.PerfusionPanelShow, "Для новых и открытых", "Всегда", "Только для открытых");
+            this.comboPerfusionPanelShow = addCombo(pageCommon, "Панель ПИ", Config.PerfusionPanelShow, "Для новых обследований и трендов", "Всегда", "Не показывать");
             this.numOpacity = addNumber(pageCommon, "Непрозрачность панели, %", Config.OpacityParamPanel, 20, 100);
             row = 0;
             this.checkAntiAlyasing = addCheck(pagePlots, "Сглаживание линий", Config.AntiAlyasing);

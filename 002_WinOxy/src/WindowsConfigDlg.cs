@@ -32,7 +32,7 @@ namespace WinOxy
             this.buttonCancel = new Button();
             base.SuspendLayout();
             string[] names = new string[] {
-                "Пульс и сатурация сверху", "Пульсоксиграмма сверху", "Пульсоксиграмма, пульс и сатурация",
+                "Пульсоксиграмма сверху", "Пульс и сатурация сверху", "Пульсоксиграмма, пульс и сатурация",
                 "Только тренды пульса и сатурации", "Только пульсоксиграмма", "Тренды справа" };
             this.modes = new RadioButton[names.Length];
             for (int i = 0; i < names.Length; i++)

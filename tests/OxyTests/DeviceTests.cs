@@ -38,6 +38,7 @@ namespace OxyTests
                 Assert.True(doc.Trends.Count >= 2);
                 Assert.Equal(72, ((OxyTrend)doc.Trends[0]).PulseValue);
                 Assert.Equal(97, ((OxyTrend)doc.Trends[0]).SaturValue);
+                Assert.Contains(frm.paramPanel.Controls.Cast<Control>(), c => c.Text == "72 - 72");
                 int n = doc.Header.SampleNmb;
                 short[,] samples = new short[n, doc.Header.ChanNmb];
                 doc.ReadSamples(0, ref n, ref samples);

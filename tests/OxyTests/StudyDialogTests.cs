@@ -57,7 +57,7 @@ namespace OxyTests
             });
             Ui.Click(frm, "newMenuItem");
             Document doc = frm.GetCurrentDocument();
-            Assert.IsType<RecordView>(frm.GetActiveView());
+            Assert.True(Assert.IsType<RecordView>(frm.GetActiveView()).patientActionList.Visible);
             Assert.Equal("Kuznetsov", doc.GetPatientName());
             Assert.Equal("Dr. House", Win32.CharArrayToString(doc.Investigation.Doctor, false));
             Assert.Equal(new DateTime(1980, 2, 3), doc.Investigation.PatBorn);
