@@ -15,7 +15,6 @@ namespace WinOxy
         /// </summary>
         private const int wordsPerSample = Config.CHANNELS;
         private short[] sample = new short[Config.CHANNELS];
-        private int sampleWords = 0;
 
         internal RecordView(Document document, bool bOpenMode, bool showPI)
             : base(document, bOpenMode, showPI)
@@ -24,12 +23,14 @@ namespace WinOxy
 
         /// <summary>
         /// Разбивает принятые слова на отсчёты по четыре канала. Служебные слова (старшая тетрада
-        /// не 0) декодирует WndProc, здесь они пропускаются. При записи каждый отсчёт пишется в
-        /// документ пятым каналом со служебным значением, которое затем сбрасывается.
+        /// не 0) декодирует WndProc, здесь они пропускаются, как и неполный отсчёт в конце буфера
+        /// (его хвост - незаполненные нули). При записи каждый отсчёт пишется в документ пятым
+        /// каналом со служебным значением, которое затем сбрасывается.
         /// Возвращает число слов на отсчёт.
         /// </summary>
         internal override int Draw(short[] data, ref short serviceChannel)
         {
+            int sampleWords = 0;
             for (int i = 0; i < data.Length; i++)
             {
                 if ((data[i] & 0xF000) != 0)
