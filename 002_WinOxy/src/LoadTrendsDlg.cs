@@ -68,10 +68,11 @@ namespace WinOxy
 
         private void LoadTrendsDlg_VisibleChanged(object sender, EventArgs e)
         {
-            // Окно используется повторно: каждый показ начинается без результата.
+            // Окно используется повторно: каждый показ начинается с пустого списка, без результата.
             if (Visible)
             {
                 bResult = false;
+                TrendsLoading();
             }
         }
 

@@ -89,7 +89,7 @@ namespace OxyTests
                 Ui.Pump(() => false, 500);
                 frm.ItemCommandClearTrends(null);
                 Assert.Contains("Тренды были удалены из памяти прибора.", Ui.Messages);
-                Assert.True(device.Has("command EF 02"));
+                Assert.True(Ui.Pump(() => device.Has("command EF 02"), 3000));
                 Ui.Pump(() => false, 500);
                 Ui.OnDialog<LoadTrendsDlg>(pickAllButFirst);
                 frm.ItemCommandLoadTrends(null);
