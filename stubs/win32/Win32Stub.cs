@@ -23,6 +23,8 @@ namespace Win32Stub
         private static readonly Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
         private const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Type[] messageArgs = new Type[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) };
+        private static readonly MethodInfo send = xplatUI.GetMethod("SendMessage", statics, null, messageArgs, null);
+        private static readonly MethodInfo post = xplatUI.GetMethod("PostMessage", statics, null, messageArgs, null);
         private static readonly string atomsPath = Path.Combine(Path.GetTempPath(), "win32stub-atoms");
         private const int firstAtom = 0xC000;
 
@@ -33,7 +35,6 @@ namespace Win32Stub
 
         public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
         {
-            MethodInfo send = xplatUI.GetMethod("SendMessage", statics, null, messageArgs, null);
             Func<int> deliver = delegate { return (int)(IntPtr)send.Invoke(null, message(hWnd, msg, wParam, lParam)); };
             Control control = Control.FromHandle(hWnd);
             if (control != null && control.InvokeRequired)
@@ -49,7 +50,6 @@ namespace Win32Stub
             {
                 return postToOtherProcess(hWnd, msg, wParam, lParam);
             }
-            MethodInfo post = xplatUI.GetMethod("PostMessage", statics, null, messageArgs, null);
             return (bool)post.Invoke(null, message(hWnd, msg, wParam, lParam)) ? 1 : 0;
         }
 
