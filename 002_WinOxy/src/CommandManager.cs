@@ -87,6 +87,7 @@ namespace CommandManagement
         private UpdateHandler updateHandler;
         private CommandInstanceList instances;
         private bool enabled = true;
+        private bool enabledSet = false;
         private bool check = false;
         internal CommandManager Manager;
 
@@ -114,10 +115,7 @@ namespace CommandManagement
             set
             {
                 enabled = value;
-                foreach (ToolStripItem item in instances)
-                {
-                    item.Enabled = value;
-                }
+                enabledSet = true;
             }
         }
 
@@ -151,11 +149,24 @@ namespace CommandManagement
             }
         }
 
+        /// <summary>
+        /// Экземпляры получают Enabled, оставленное обработчиком обновления: обработчик может
+        /// задать его несколько раз, а каждое изменение перерисовывает панель пункта, и Mono
+        /// снова поднимает Idle, так и не нарисовав окно.
+        /// </summary>
         internal void ProcessUpdates()
         {
+            enabledSet = false;
             if (updateHandler != null)
             {
                 updateHandler(this);
+            }
+            if (enabledSet)
+            {
+                foreach (ToolStripItem item in instances)
+                {
+                    item.Enabled = enabled;
+                }
             }
         }
 

@@ -59,13 +59,14 @@ namespace WinOxy
 			this.linkPlotColors.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkPlotColors_LinkClicked);
 			foreach (LinkLabel link in new LinkLabel[] { this.linkRunMonitor, this.linkEditPatient, this.linkWindowsConfig, this.linkPlotColors })
 			{
-				link.AutoSize = false;
+				// Mono draws a link of a wider, centred label away from its text, so each link
+				// keeps its text's size and is centred by its location.
+				link.AutoSize = true;
 				link.BackColor = Color.Transparent;
 				link.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 204);
 				link.LinkBehavior = LinkBehavior.HoverUnderline;
-				link.Size = new Size(428, 18);
+				link.Left = (428 - link.PreferredWidth) / 2;
 				link.TabStop = true;
-				link.TextAlign = ContentAlignment.MiddleCenter;
 				base.Controls.Add(link);
 			}
 			base.AutoScaleDimensions = new SizeF(6f, 13f);

@@ -51,13 +51,18 @@ namespace OxyTests
             int runs = 0;
             bool enabled = false;
             CommandManager manager = new CommandManager();
-            manager.Commands.Add(new Command("Run", c => runs++, c => { c.Enabled = enabled; c.Checked = runs > 0; }));
+            int changes = 0;
+            // Like UpdateExportItem: Enabled is set more than once in one update.
+            manager.Commands.Add(new Command("Run", c => runs++, c => { c.Enabled = true; c.Enabled = enabled; c.Checked = runs > 0; }));
             manager.Commands["Run"].CommandInstances.Add(button, item);
             foreach (Command c in manager.Commands)
             {
                 c.ProcessUpdates();
             }
+            item.EnabledChanged += delegate { changes++; };
+            manager.Commands["Run"].ProcessUpdates();
             Assert.False(button.Enabled || item.Enabled);
+            Assert.Equal(0, changes);
             enabled = true;
             manager.Commands["Run"].ProcessUpdates();
             item.PerformClick();
