@@ -758,6 +758,9 @@ namespace WinOxy
                     View curView = tp.Controls[0] as View;
                     if (curView != null && curView == view)
                     {
+                        // The focus leaves the page first: Mono moves it to the tab control
+                        // before the selected index follows the removal.
+                        ActiveControl = tabControl;
                         tabControl.TabPages.Remove(tp);
                     }
                 }
@@ -1400,6 +1403,7 @@ namespace WinOxy
             {
                 foreach (TabPage tp in tabControl.TabPages)
                 {
+                    ActiveControl = tabControl;
                     tabControl.TabPages.Remove(tp);
                 }
                 foreach (Document doc in docList)
@@ -1732,6 +1736,12 @@ namespace WinOxy
             if (io != null && io.Stop())
             {
                 paramPanel.Stop();
+                // The last, unfinished second gets its trend point too, so that every recorded
+                // sample has one (Export looks them up by sample).
+                if (counterFragment > 0 && counterForTrends > 0)
+                {
+                    recordView.document.AddTrend(lastPulse, lastSatur, lastPI);
+                }
                 // This must run before Status is set to Stop below, since it tests for Record.
                 if (Config.Status == Config.RecordStatus.Record && counterFragment > 0)
                 {
@@ -2184,7 +2194,7 @@ namespace WinOxy
                         return;
                     }
                     // The sample buffer is sized for two bytes per sample. Marker and pocket bytes
-                    // make the real count i smaller, and the unused tail stays zero.
+                    // make the real count i smaller; the unused tail is cut before Draw.
                     bytesToRead = (Int32)m.WParam;
                     sampleBuf = new Int16[bytesToRead / 2];
                     // Every message starts in sample mode. PocketFlag 1 means the next two bytes
@@ -2295,9 +2305,10 @@ namespace WinOxy
                     // one, the service and status words above are still decoded.
                     if (recordView != null && !bBreak)
                     {  
-                        // Draw receives the whole buffer, including the zero tail, and
+                        // Draw receives the i words read, without the zero tail, and
                         // serviceChannel by reference. res is the divisor Draw returns for turning
                         // the sample count into counter steps.
+                        Array.Resize(ref sampleBuf, i);
                         Int32 res = recordView.Draw(sampleBuf, ref serviceChannel);
                         if (res > 0 )
                         {

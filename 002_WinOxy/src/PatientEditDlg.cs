@@ -110,7 +110,7 @@ namespace WinOxy
             char[][] to = fields(investigation);
             for (int i = 0; i < from.Length; i++)
             {
-                Array.Copy(from[i], to[i], to[i].Length);
+                Array.Copy(from[i], to[i], Math.Min(from[i].Length, to[i].Length));
             }
             fillControls();
         }

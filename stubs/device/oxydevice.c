@@ -5,11 +5,12 @@
  *
  * Frames, both ways: payload, then [sum of next 5][payload sum][length][seq][04][C6], a sum
  * being the negated byte sum. It streams 100 samples a second of 4 channels (0..4095) from a
- * synthetic pulse wave, with the service words E0 pulse, E1 SpO2 and EE PI (tenths) once a
- * second; answers the status request CF 00 with CFxx; keeps its clock (D0), alarm limits
- * (sent on EF 03), trend blocks recorded while it runs (sent on EF 01 between EF01 and EF02,
- * cleared on EF 02), counters (EF 05) and program data (EF 04); obeys sound (EC 01), restart
- * (CF FF) and power off (EC 80). Lines on standard input change its state:
+ * synthetic pulse wave, with the service words E0 pulse at each beat and E1 SpO2 and EE PI
+ * (tenths) between beats in turn; answers the status request CF 00 with CFxx; keeps its clock
+ * (D0), alarm limits (sent on EF 03), trend blocks recorded while it runs (sent on EF 01
+ * between EF01 and EF02, cleared on EF 02), counters (EF 05) and program data (EF 04); obeys
+ * sound (EC 01), restart (CF FF) and power off (EC 80); silent or powered off, it answers
+ * nothing. Lines on standard input change its state:
  *   ok | nosensor | nopatient | battery10 | battery2 | silent | resume | powerkey |
  *   limits <spo2 low> <spo2 high> <pulse low> <pulse high> | pulse <bpm> | spo2 <%> | block
  * Each command received is logged on standard output.
@@ -147,13 +148,13 @@ static void handle_command(const unsigned char *c, int length)
         printf(" %02X", c[i]);
     printf("\n");
     fflush(stdout);
-    if (silent == 2)            /* powered off */
+    if (silent)                 /* silent or powered off: answers nothing */
         return;
     if (c[0] == 0xCF && length >= 2) {
         if (c[1] == 0xFF) {
             send_word(0xCFFF);
             started = now();
-        } else if (!silent) {
+        } else {
             send_word(0xCF00 | status);
         }
     } else if (c[0] == 0xEC && length >= 2) {
@@ -265,23 +266,29 @@ static void sample(double t, int words[4])
 
 static void stream(double t)
 {
-    static double next_sample, next_service;
+    static double next_sample, next_second;
     unsigned char payload[250];
     int n = 0;
     if (next_sample == 0)
-        next_sample = next_service = t;
-    if (t >= next_service) {
-        next_service += 1.0;
-        if (!status) {
-            int service[3] = { 0xE000 | pulse, 0xE100 | spo2, 0xEE00 | pi };
-            for (int i = 0; i < 3; i++) {
-                payload[n++] = (unsigned char)(service[i] >> 8);
-                payload[n++] = (unsigned char)service[i];
-            }
+        next_sample = next_second = t;
+    if (t >= next_second) {
+        next_second += 1.0;
+        if (!status)
             with_patient += 1.0;
-        }
     }
-    while (next_sample <= t && n + 8 <= (int)sizeof(payload)) {
+    while (next_sample <= t && n + 10 <= (int)sizeof(payload)) {
+        /* A service word goes before the sample where the wave passes its point: the pulse at
+         * each beat's peak, SpO2 and PI in turn half a beat later, so no two meet in a sample. */
+        double beats = next_sample * pulse / 60.0, before = beats - 0.01 * pulse / 60.0;
+        int service = 0;
+        if (floor(beats - 0.25) > floor(before - 0.25))
+            service = 0xE000 | pulse;
+        else if (floor(beats - 0.75) > floor(before - 0.75))
+            service = (long)floor(beats) % 2 ? 0xEE00 | pi : 0xE100 | spo2;
+        if (service && !status) {
+            payload[n++] = (unsigned char)(service >> 8);
+            payload[n++] = (unsigned char)service;
+        }
         int words[4];
         sample(next_sample, words);
         for (int i = 0; i < 4; i++) {
@@ -342,6 +349,7 @@ int main(int argc, char **argv)
     started = clock_set = now();
     clock_base = (long)time(NULL) - 946684800L;   /* until the host sets it: UTC since 2000 */
     new_block();
+    setvbuf(stdin, NULL, _IONBF, 0);   /* lines left in a buffer would wait for the next select */
     printf("device %s\n", link);
     fflush(stdout);
     for (;;) {

@@ -168,9 +168,10 @@ namespace OxyTests
                 device.Tell("battery10");
                 Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.Contains("Низкий заряд"), 4000));
                 device.Tell("silent");
-                Assert.True(Ui.Pump(() => notice.Controls.OfType<Label>().Single().Text.StartsWith("Нет данных"), 6000));
-                Ui.ClickButton(notice, "ОК");
-                Assert.False(notice.Visible);
+                Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.StartsWith("Нет данных"), 6000));
+                Assert.False(Ui.Pump(() => !notice.Visible, 3000));
+                device.Tell("resume");
+                Assert.True(Ui.Pump(() => !notice.Visible, 4000));
                 Ui.Close(frm);
             }
         }

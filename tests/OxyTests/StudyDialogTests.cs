@@ -11,7 +11,7 @@ namespace OxyTests
 {
     public class StudyDialogTests
     {
-        private static string[] export(OxyMainFrm frm, int dataType, bool comma, bool time)
+        internal static string[] Export(OxyMainFrm frm, int dataType, bool comma, bool time)
         {
             string file = Path.GetTempFileName();
             Ui.OnDialog<ExportDlg>(d =>
@@ -32,14 +32,41 @@ namespace OxyTests
             Ui.Install("USB");
             OxyMainFrm frm = Ui.Start(2, StartTests.MakeStudy("Ivanov"));
 
-            string[] raw = export(frm, 0, false, false);
+            string[] raw = Export(frm, 0, false, false);
             Assert.Equal(300, raw.Length);
             Assert.Equal("2000\t1500\t2048\t2048", raw[0]);
             Assert.Equal("2000\t1500\t2049\t2047", raw[1]);
-            Assert.Equal(new[] { "96", "96", "96" }, export(frm, 1, false, false));
-            Assert.Equal(new[] { "0,70", "1000,70", "2000,70" }, export(frm, 2, true, true));
-            Assert.Equal(Enumerable.Repeat(((float)30 * 0.1).ToString("N1"), 3), export(frm, 3, false, false));
-            Assert.Equal("10,2000,1500,2049,2047", export(frm, 0, true, true)[1]);
+            Assert.Equal(new[] { "96", "96", "96" }, Export(frm, 1, false, false));
+            Assert.Equal(new[] { "0,70", "1000,70", "2000,70" }, Export(frm, 2, true, true));
+            Assert.Equal(Enumerable.Repeat(((float)30 * 0.1).ToString("N1"), 3), Export(frm, 3, false, false));
+            Assert.Equal("10,2000,1500,2049,2047", Export(frm, 0, true, true)[1]);
+
+            // Closed with the focus left in the view.
+            frm.GetActiveView().plotOxy.Select();
+            Ui.Click(frm, "closeMenuItem");
+            Assert.Null(frm.GetActiveView());
+            Ui.Close(frm);
+        }
+
+        [Fact]
+        public void EditsThePatientOfAReopenedStudy()
+        {
+            Ui.Install("USB");
+            OxyMainFrm frm = Ui.Start(2, StartTests.MakeStudy("Иванов"));
+            string shown = null;
+            Ui.OnDialog<PatientEditDlg>(d =>
+            {
+                shown = Ui.Field<TextBox[]>(d, "boxes")[0].Text;
+                Ui.Field<TextBox[]>(d, "boxes")[0].Text = "Петров";
+                Ui.Field<TextBox[]>(d, "boxes")[15].Text = "Note";
+                Ui.ClickButton(d, "ОК");
+            });
+            Ui.Click(frm, "editPatientMenuItem");
+            Assert.Equal("Иванов", shown);
+            Document doc = frm.GetCurrentDocument();
+            Assert.Equal("Петров", doc.GetPatientName());
+            Assert.Equal("Note", Win32.CharArrayToString(doc.Investigation.Comments, false));
+            Assert.StartsWith("Петров [", frm.GetActiveView().Parent.Text);
             Ui.Close(frm);
         }
 
