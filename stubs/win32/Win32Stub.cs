@@ -3,10 +3,10 @@
 // the form's WndProc: PostMessage queues and returns; SendMessage from another thread waits,
 // through Control.Invoke, until the window has handled the message, as on Windows. Global
 // atoms are kept as files in a folder of the temp directory, so other processes see them.
-// Windows of other processes are reached through the X server: EnumWindows lists the top-level
-// windows (by the handle Mono gives a form, the client window inside), GetWindowText reads
-// their names, and PostMessage to such a window sends the client message that Mono's own
-// PostMessage uses, so it reaches that form's WndProc.
+// Windows of other processes are reached through the X server: EnumWindows lists the named
+// top-level windows, also inside a window manager's frames (by the handle Mono gives a form, the
+// client window inside), GetWindowText reads their names, and PostMessage to such a window
+// sends the client message that Mono's own PostMessage uses, so it reaches that form's WndProc.
 using System;
 using System.Drawing;
 using System.IO;
@@ -86,10 +86,15 @@ namespace Win32Stub
             {
                 foreach (IntPtr top in children(display, XDefaultRootWindow(display)))
                 {
-                    IntPtr[] inner = children(display, top);
-                    if (inner.Length > 0 && !Convert.ToBoolean(proc.DynamicInvoke(inner[0], lParam)))
+                    // A form's window is named. A window manager puts it into a frame of its own,
+                    // beside the frame's decorations.
+                    foreach (IntPtr form in hasName(display, top) ? new IntPtr[] { top } : children(display, top))
                     {
-                        break;
+                        IntPtr[] inner = hasName(display, form) ? children(display, form) : new IntPtr[0];
+                        if (inner.Length > 0 && !Convert.ToBoolean(proc.DynamicInvoke(inner[0], lParam)))
+                        {
+                            return 1;
+                        }
                     }
                 }
             }
@@ -128,6 +133,17 @@ namespace Win32Stub
             Marshal.Copy(bytes, 0, buffer, length);
             Marshal.WriteByte(buffer, length, 0);
             return length;
+        }
+
+        private static bool hasName(IntPtr display, IntPtr window)
+        {
+            IntPtr name;
+            if (XFetchName(display, window, out name) == 0 || name == IntPtr.Zero)
+            {
+                return false;
+            }
+            XFree(name);
+            return true;
         }
 
         private static IntPtr[] children(IntPtr display, IntPtr window)

@@ -56,18 +56,29 @@ namespace OxyTests
         [Fact]
         public void ASecondStartHandsItsStudyToTheRunningWindow()
         {
-            Ui.Install("USB");
-            OxyMainFrm frm = Ui.Start();
-            string study = StartTests.MakeStudy("Ivanov");
-            System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono",
-                "\"" + typeof(OxyMainFrm).Assembly.Location + "\" \"" + study + "\"");
-            psi.UseShellExecute = false;
-            System.Diagnostics.Process second = System.Diagnostics.Process.Start(psi);
-            Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 15000));
-            Assert.True(second.WaitForExit(5000));
-            Assert.Equal("Ivanov", frm.GetCurrentDocument().GetPatientName());
-            Assert.Empty(Directory.GetFiles(Path.Combine(Path.GetTempPath(), "win32stub-atoms")));
-            Ui.Close(frm);
+            // As on a desktop, a window manager frames the windows.
+            System.Diagnostics.ProcessStartInfo wmStart = new System.Diagnostics.ProcessStartInfo("openbox");
+            wmStart.UseShellExecute = false;
+            System.Diagnostics.Process wm = System.Diagnostics.Process.Start(wmStart);
+            try
+            {
+                Ui.Install("USB");
+                OxyMainFrm frm = Ui.Start();
+                string study = StartTests.MakeStudy("Ivanov");
+                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono",
+                    "\"" + typeof(OxyMainFrm).Assembly.Location + "\" \"" + study + "\"");
+                psi.UseShellExecute = false;
+                System.Diagnostics.Process second = System.Diagnostics.Process.Start(psi);
+                Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 15000));
+                Assert.True(second.WaitForExit(5000));
+                Assert.Equal("Ivanov", frm.GetCurrentDocument().GetPatientName());
+                Assert.Empty(Directory.GetFiles(Path.Combine(Path.GetTempPath(), "win32stub-atoms")));
+                Ui.Close(frm);
+            }
+            finally
+            {
+                wm.Kill();
+            }
         }
 
         [Fact]
