@@ -3,13 +3,17 @@
 // the form's WndProc: PostMessage queues and returns; SendMessage from another thread waits,
 // through Control.Invoke, until the window has handled the message, as on Windows. Global
 // atoms are kept as files in a folder of the temp directory, so other processes see them.
+// WM_PRINT into a DC with a bitmap selected paints the control (and its children) into that
+// bitmap, which under Mono is a GDI+ image.
 // Windows of other processes are reached through the X server: EnumWindows lists the named
 // top-level windows, also inside a window manager's frames (by the handle Mono gives a form, the
 // client window inside), GetWindowText reads their names, and PostMessage to such a window
 // sends the client message that Mono's own PostMessage uses, so it reaches that form's WndProc.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -27,6 +31,13 @@ namespace Win32Stub
         private static readonly MethodInfo post = xplatUI.GetMethod("PostMessage", statics, null, messageArgs, null);
         private static readonly string atomsPath = Path.Combine(Path.GetTempPath(), "win32stub-atoms");
         private const int firstAtom = 0xC000;
+        private const int WM_PRINT = 0x0317, PRF_CHILDREN = 0x10;
+        // Bitmaps selected into DCs, by the DC's low 32 bits, as WM_PRINT's wParam carries it.
+        private static readonly Dictionary<int, IntPtr> selected = new Dictionary<int, IntPtr>();
+        // The steps of Mono's own painting of a control (as in its DrawToBitmap).
+        private static readonly MethodInfo[] paintSteps = new string[] {
+            "OnPaintBackground", "OnPaintBackgroundInternal", "OnPaintInternal", "OnPaint" }.Select(name =>
+            typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(PaintEventArgs) }, null)).ToArray();
 
         private static object[] message(IntPtr hWnd, int msg, int wParam, int lParam)
         {
@@ -37,12 +48,90 @@ namespace Win32Stub
         {
             Func<int> deliver = delegate { return (int)(IntPtr)send.Invoke(null, message(hWnd, msg, wParam, lParam)); };
             Control control = Control.FromHandle(hWnd);
+            IntPtr bitmap;
+            if (msg == WM_PRINT && control != null && selected.TryGetValue(wParam, out bitmap))
+            {
+                // Mono's controls do not answer WM_PRINT: the control is painted here into the
+                // bitmap selected into the DC.
+                deliver = delegate { print(control, bitmap, (lParam & PRF_CHILDREN) != 0); return 0; };
+            }
             if (control != null && control.InvokeRequired)
             {
                 return (int)control.Invoke(deliver);
             }
             return deliver();
         }
+
+        private static void print(Control control, IntPtr bitmap, bool children)
+        {
+            IntPtr graphics;
+            GdipGetImageGraphicsContext(bitmap, out graphics);
+            using (Graphics g = Graphics.FromHdc(graphics))
+            {
+                paint(control, g, Point.Empty, children);
+            }
+            GdipDeleteGraphics(graphics);
+        }
+
+        /// <summary>
+        /// Paints the control as its WM_PAINT does, into a picture of its own (Mono's text drawing
+        /// leaves a graphics' offset aside), then its visible children at their places inside it,
+        /// the bottom one first.
+        /// </summary>
+        private static void paint(Control control, Graphics target, Point at, bool children)
+        {
+            using (Bitmap picture = new Bitmap(Math.Max(control.Width, 1), Math.Max(control.Height, 1)))
+            {
+                using (Graphics g = Graphics.FromImage(picture))
+                using (PaintEventArgs e = new PaintEventArgs(g, control.ClientRectangle))
+                {
+                    foreach (MethodInfo step in paintSteps)
+                    {
+                        step.Invoke(control, new object[] { e });
+                    }
+                }
+                target.DrawImageUnscaled(picture, at);
+            }
+            Region clip = target.Clip;
+            target.IntersectClip(new Rectangle(at, control.Size));
+            for (int i = control.Controls.Count - 1; children && i >= 0; i--)
+            {
+                Control child = control.Controls[i];
+                if (child.Visible)
+                {
+                    paint(child, target, new Point(at.X + child.Left, at.Y + child.Top), true);
+                }
+            }
+            target.Clip = clip;
+        }
+
+        /// <summary>
+        /// Remembers the bitmap selected into the DC, for WM_PRINT.
+        /// </summary>
+        public static int SelectObject(IntPtr dc, IntPtr bitmap)
+        {
+            selected[(int)(long)dc] = bitmap;
+            return 1;
+        }
+
+        /// <summary>
+        /// Frees a bitmap (under Mono the handle that GetHbitmap gives is a GDI+ image).
+        /// </summary>
+        public static int DeleteObject(IntPtr bitmap)
+        {
+            foreach (int dc in selected.Where(p => p.Value == bitmap).Select(p => p.Key).ToArray())
+            {
+                selected.Remove(dc);
+            }
+            return GdipDisposeImage(bitmap) == 0 ? 1 : 0;
+        }
+
+        [DllImport("gdiplus")]
+        private static extern int GdipGetImageGraphicsContext(IntPtr image, out IntPtr graphics);
+        [DllImport("gdiplus")]
+        private static extern int GdipDeleteGraphics(IntPtr graphics);
+        [DllImport("gdiplus")]
+        private static extern int GdipDisposeImage(IntPtr image);
 
         public static int PostMessage(IntPtr hWnd, int msg, int wParam, int lParam)
         {

@@ -103,13 +103,16 @@ int GlobalDeleteAtom(int atom)
     return call("GlobalDeleteAtom", 1, args);
 }
 
-/* GDI: the window picture comes from the managed bitmap handles; nothing to select or free. */
+/* GDI: the bitmap selected into a DC receives WM_PRINT's picture. */
 intptr_t SelectObject(intptr_t dc, intptr_t object)
 {
+    void *args[] = { &dc, &object };
+    call("SelectObject", 2, args);
     return object;
 }
 
 int DeleteObject(intptr_t object)
 {
-    return 1;
+    void *args[] = { &object };
+    return call("DeleteObject", 1, args);
 }

@@ -46,7 +46,13 @@ namespace OxyTests
             Ui.Install("USB");
             OxyMainFrm frm = Ui.Start(2, StartTests.MakeStudy("Ivanov"));
             WinOxy.View view = frm.GetActiveView();
-            Assert.Equal(view.Size, Win32.GetImageFromHwnd(view.Handle, true).Size);
+            Bitmap picture = (Bitmap)Win32.GetImageFromHwnd(view.Handle, true);
+            Assert.Equal(view.Size, picture.Size);
+            // The infrared trace is drawn in its colour on the white plot.
+            int[] colours = Enumerable.Range(0, picture.Width * picture.Height)
+                .Select(i => picture.GetPixel(i % picture.Width, i / picture.Width).ToArgb()).Distinct().ToArray();
+            Assert.Contains(Config.IKVarCnannelColor, colours);
+            Assert.Contains(Color.White.ToArgb(), colours);
             Assert.DoesNotContain("PIXMAP", clipboardTargets());
             Ui.Click(frm, "copyMenuItem");
             Assert.Contains("PIXMAP", clipboardTargets());
