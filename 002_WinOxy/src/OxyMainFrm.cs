@@ -86,6 +86,9 @@ namespace WinOxy
             // Required for Windows Form Designer support
             //
             InitializeComponent();
+            // Mono gives this panel the height of one row of its strips whenever the window is
+            // resized; its own layout of the rows sets its height.
+            toolStripContainer.TopToolStripPanel.AutoSize = false;
             InitializeCommandManager();
             this.Name = "OxyMainFrm";
 

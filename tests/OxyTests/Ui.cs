@@ -68,6 +68,18 @@ namespace OxyTests
             }
         }
 
+        /// <summary>
+        /// A window manager frames the windows, as on a desktop.
+        /// </summary>
+        internal static Process WindowManager()
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("openbox");
+            psi.UseShellExecute = false;
+            Process wm = Process.Start(psi);
+            Pump(() => false, 300);
+            return wm;
+        }
+
         internal static OxyMainFrm Start(int runStatus = -10, string fileName = "")
         {
             OxyMainFrm frm = new OxyMainFrm(runStatus, fileName);

@@ -29,6 +29,70 @@ namespace OxyTests
             frm.paramPanel.Dispose();
         }
 
+        private static System.Diagnostics.Process run(string program, string arguments)
+        {
+            System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(program, arguments);
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = program == "xdotool";
+            return System.Diagnostics.Process.Start(psi);
+        }
+
+        private static string xdotool(string arguments)
+        {
+            System.Diagnostics.Process p = run("xdotool", arguments);
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+
+        [Fact]
+        public void TheNextStartTakesBackTheWindowsSizeAndMaximizedItKeepsItsToolbars()
+        {
+            System.Diagnostics.Process wm = Ui.WindowManager();
+            try
+            {
+                Ui.Install("USB");
+                string settings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "WinOxy");
+                if (Directory.Exists(settings))
+                {
+                    Directory.Delete(settings, true);
+                }
+                System.Diagnostics.Process first = run("mono", "\"" + typeof(OxyMainFrm).Assembly.Location + "\"");
+                xdotool("search --sync --name ^WinOxy$");
+                Ui.Pump(() => false, 2000);
+                xdotool("search --name ^WinOxy$ windowsize --sync 1000 700");
+                Ui.Pump(() => false, 500);
+                IntPtr window = IntPtr.Zero;
+                Win32.EnumWindows((h, l) =>
+                {
+                    StringBuilder title = new StringBuilder(255);
+                    Win32.GetWindowText(h, title, title.Capacity);
+                    window = title.ToString() == "WinOxy" ? h : window;
+                    return window == IntPtr.Zero;
+                }, 0);
+                // As File > Exit does.
+                Win32.PostMessage(window, Win32.WM_CLOSE, 0, 0);
+                Assert.True(first.WaitForExit(10000));
+
+                System.Diagnostics.Process second = run("mono", "\"" + typeof(OxyMainFrm).Assembly.Location + "\"");
+                string geometry = xdotool("search --sync --name ^WinOxy$ getwindowgeometry");
+                second.Kill();
+                Assert.Contains("Geometry: 1000x700", geometry);
+
+                // Maximized, the window keeps its toolbars in view.
+                OxyMainFrm frm = Ui.Start();
+                frm.WindowState = FormWindowState.Maximized;
+                Ui.Pump(() => false, 1000);
+                ToolStrip toolBar = Ui.Field<ToolStrip>(frm, "toolBarInput");
+                Assert.InRange(toolBar.Bottom, 1, toolBar.Parent.Height);
+                Ui.Close(frm);
+            }
+            finally
+            {
+                wm.Kill();
+            }
+        }
+
         private static string clipboardTargets()
         {
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("xclip", "-selection clipboard -t TARGETS -o");
@@ -62,10 +126,7 @@ namespace OxyTests
         [Fact]
         public void ASecondStartHandsItsStudyToTheRunningWindow()
         {
-            // As on a desktop, a window manager frames the windows.
-            System.Diagnostics.ProcessStartInfo wmStart = new System.Diagnostics.ProcessStartInfo("openbox");
-            wmStart.UseShellExecute = false;
-            System.Diagnostics.Process wm = System.Diagnostics.Process.Start(wmStart);
+            System.Diagnostics.Process wm = Ui.WindowManager();
             try
             {
                 Ui.Install("USB");
