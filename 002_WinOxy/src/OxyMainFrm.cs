@@ -1404,7 +1404,7 @@ namespace WinOxy
             // removes that tab as well.
             if( closeAll )
             {
-                foreach (TabPage tp in tabControl.TabPages)
+                foreach (TabPage tp in new ArrayList(tabControl.TabPages))
                 {
                     ActiveControl = tabControl;
                     tabControl.TabPages.Remove(tp);

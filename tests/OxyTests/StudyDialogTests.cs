@@ -41,9 +41,14 @@ namespace OxyTests
             Assert.Equal(Enumerable.Repeat(((float)30 * 0.1).ToString("N1"), 3), Export(frm, 3, false, false));
             Assert.Equal("10,2000,1500,2049,2047", Export(frm, 0, true, true)[1]);
 
-            // Closed with the focus left in the view.
+            // Closed with the focus left in the view: Close, then Close all.
+            frm.OpenInvestigation(StartTests.MakeStudy("Petrov"));
+            frm.OpenInvestigation(StartTests.MakeStudy("Sidorov"));
             frm.GetActiveView().plotOxy.Select();
             Ui.Click(frm, "closeMenuItem");
+            Assert.Equal("Petrov", frm.GetCurrentDocument().GetPatientName());
+            frm.GetActiveView().plotOxy.Select();
+            Ui.Click(frm, "closeAllMenuItem");
             Assert.Null(frm.GetActiveView());
             Ui.Close(frm);
         }
