@@ -29,17 +29,17 @@ namespace OxyTests
             frm.paramPanel.Dispose();
         }
 
-        private static System.Diagnostics.Process run(string program, string arguments)
+        private static System.Diagnostics.Process run(string program, string arguments, bool readOutput = false)
         {
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(program, arguments);
             psi.UseShellExecute = false;
-            psi.RedirectStandardOutput = program == "xdotool";
+            psi.RedirectStandardOutput = readOutput;
             return System.Diagnostics.Process.Start(psi);
         }
 
         private static string xdotool(string arguments)
         {
-            System.Diagnostics.Process p = run("xdotool", arguments);
+            System.Diagnostics.Process p = run("xdotool", arguments, true);
             string output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return output;
@@ -132,10 +132,7 @@ namespace OxyTests
                 Ui.Install("USB");
                 OxyMainFrm frm = Ui.Start();
                 string study = StartTests.MakeStudy("Ivanov");
-                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono",
-                    "\"" + typeof(OxyMainFrm).Assembly.Location + "\" \"" + study + "\"");
-                psi.UseShellExecute = false;
-                System.Diagnostics.Process second = System.Diagnostics.Process.Start(psi);
+                System.Diagnostics.Process second = run("mono", "\"" + typeof(OxyMainFrm).Assembly.Location + "\" \"" + study + "\"");
                 Assert.True(Ui.Pump(() => frm.GetActiveView() is OpenView, 15000));
                 Assert.True(second.WaitForExit(5000));
                 Assert.Equal("Ivanov", frm.GetCurrentDocument().GetPatientName());
