@@ -94,6 +94,18 @@ namespace WinOxy
             base.ResumeLayout(false);
         }
 
+        protected override void SetVisibleCore(bool value)
+        {
+            // Показанная панель не забирает клавиатуру у главного окна: Пробел, Enter и Esc
+            // по-прежнему запускают монитор, запись и стоп.
+            bool keepFocus = value && !Visible && mainFrm.ContainsFocus;
+            base.SetVisibleCore(value);
+            if (keepFocus)
+            {
+                mainFrm.Focus();
+            }
+        }
+
         private void ParamPanel_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Панель только скрывается; её показывает пункт меню «Панель параметров».

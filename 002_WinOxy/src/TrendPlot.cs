@@ -385,11 +385,12 @@ namespace WinOxy
 			if (IsOpenMode)
 			{
 				// In open mode the bottom row is elapsed time from zero and the top row is clock
-				// time from the investigation start, both moved by the scroll position in seconds.
+				// time from the investigation start, both moved by the scroll position in trend
+				// points of TrendsInterval seconds each.
 				dtBegin = Convert.ToDateTime("0:00:00");
-				dtBegin = dtBegin.AddSeconds(hScrollBar.Value);
+				dtBegin = dtBegin.AddSeconds(hScrollBar.Value * document.Header.TrendsInterval);
 				dtInvTime = new DateTime(document.Investigation.InvDateTime.Ticks);
-				dtInvTime = dtInvTime.AddSeconds(hScrollBar.Value);
+				dtInvTime = dtInvTime.AddSeconds(hScrollBar.Value * document.Header.TrendsInterval);
 			}
 			int top = rcGraph.Top + rcGraph.Height;
 			dc.FillRectangle(brushBack, new Rectangle(1, top + 1, rcArea.Right - rcArea.Left - 4, 20));
@@ -401,10 +402,10 @@ namespace WinOxy
 			DateTime dateTime = dtBegin;
 			int second = dateTime.Second;
 			// Gives the offset to the first whole-minute tick as minus the current second, e.g.
-			// second 45 gives -45. It is scaled by TrendsInterval, and ticks then follow every 60
-			// pixels.
+			// second 45 gives -45. It is divided by TrendsInterval (seconds per pixel), and ticks
+			// then follow every 60 pixels.
 			second = second / 60 * 60 - second;
-			second *= document.Header.TrendsInterval;
+			second /= document.Header.TrendsInterval;
 			for (int i = second; i < rcGraph.Width; i += 60)
 			{
 				if (i >= 0)
@@ -424,7 +425,7 @@ namespace WinOxy
 			DateTime dateTime2 = dtInvTime;
 			int second2 = dateTime2.Second;
 			second2 = second2 / 60 * 60 - second2;
-			second2 *= document.Header.TrendsInterval;
+			second2 /= document.Header.TrendsInterval;
 			for (int j = second2; j < rcGraph.Width; j += 60)
 			{
 				if (j >= 0)

@@ -118,20 +118,21 @@ namespace WinOxy
         /// </summary>
         public static readonly IntPtr BROADCAST_QUERY_DENY = (IntPtr)1112363332;
         /// <summary>
-        /// 1056 is 0x420, which is WM_USER (0x0400) plus 0x20. It therefore lies above the
-        /// WM_USER_* codes 0x0400–0x0405 below and does not collide with them.
+        /// 0x8020 is WM_APP (0x8000) plus 0x20. It therefore lies above the
+        /// WM_USER_* codes 0x8000–0x8005 below and does not collide with them.
         /// </summary>
-        public static readonly uint WM_USER_ATOM = 1056;
+        public static readonly uint WM_USER_ATOM = 0x8020;
         /// <summary>
-        /// 0x0400 is the WM_USER base itself. The private codes that follow count up from it by
-        /// one.
+        /// 0x8000 is the WM_APP base, kept for an application's own messages (the window system
+        /// sends its own in the WM_USER range from 0x0400). The private codes that follow count
+        /// up from it by one.
         /// </summary>
-        public static readonly uint WM_USER_RECEIVED = 0x0400;
-        public static readonly uint WM_USER_TIMEOUT = 0x0401;
-        public static readonly uint WM_USER_NOSENSOR = 0x0402;
-        public static readonly uint WM_USER_NOPATIENT = 0x0403;
-        public static readonly uint WM_USER_BATTERY10 = 0x0404;
-        public static readonly uint WM_USER_BATTERY2 = 0x0405;
+        public static readonly uint WM_USER_RECEIVED = 0x8000;
+        public static readonly uint WM_USER_TIMEOUT = 0x8001;
+        public static readonly uint WM_USER_NOSENSOR = 0x8002;
+        public static readonly uint WM_USER_NOPATIENT = 0x8003;
+        public static readonly uint WM_USER_BATTERY10 = 0x8004;
+        public static readonly uint WM_USER_BATTERY2 = 0x8005;
         /// <summary>
         /// Draw modes for SetROP2.
         /// </summary>

@@ -65,7 +65,7 @@ namespace OxyTests
         [Fact]
         public void LoadsPickedTrendBlocksAsATrendsOnlyStudyAndClearsThem()
         {
-            using (Device device = new Device())
+            using (Device device = new Device("/dev/ttyUSB7", 2))
             {
                 Ui.Pump(() => false, 3500);
                 device.Tell("block");
@@ -85,6 +85,11 @@ namespace OxyTests
                 DateTime start = new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToInt32(second, 2));
                 Assert.Equal(start, doc.Investigation.InvDateTime);
                 Assert.Null(frm.io);
+                // At 2 s a point the clock row's first tick lies where the clock reads a whole minute.
+                TrendPlot plot = frm.GetActiveView().plotSatur;
+                System.Drawing.Rectangle graph = Ui.Field<System.Drawing.Rectangle>(plot, "rcGraph");
+                int tick = Enumerable.Range(graph.Left, graph.Width).First(x => plot.paintBmp.GetPixel(x, graph.Top - 3).ToArgb() == System.Drawing.Color.DarkGray.ToArgb());
+                Assert.Equal(start.Second == 0 ? 0 : 60 - start.Second / 2, tick - graph.Left);
 
                 Ui.Pump(() => false, 500);
                 frm.ItemCommandClearTrends(null);
@@ -165,6 +170,10 @@ namespace OxyTests
                 Assert.Contains("Нет датчика", Ui.Field<ToolStripItem>(frm, "statusLabelDevice").Text);
                 device.Tell("ok");
                 Assert.True(Ui.Pump(() => !notice.Visible, 4000));
+                // Mono's own message when the pointer enters the window is no device notice.
+                Win32.SendMessage(frm.Handle, 0x0401, 0, 0);
+                Assert.False(Ui.Pump(() => notice.Visible, 500));
+                Assert.DoesNotContain("Нет данных", Ui.Field<ToolStripItem>(frm, "statusLabelDevice").Text);
                 device.Tell("battery10");
                 Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.Contains("Низкий заряд"), 4000));
                 device.Tell("silent");

@@ -93,6 +93,31 @@ namespace OxyTests
             }
         }
 
+        [Fact]
+        public void SpaceAndEnterTypedWhileThePanelComesUpRunMonitorAndRecord()
+        {
+            System.Diagnostics.Process wm = Ui.WindowManager();
+            try
+            {
+                using (Device device = new Device())
+                {
+                    Ui.Install(device.Port);
+                    OxyMainFrm frm = Ui.Start();
+                    Assert.True(Ui.Pump(() => frm.ContainsFocus, 3000));
+                    xdotool("key space");
+                    Assert.True(Ui.Pump(() => Config.Status == Config.RecordStatus.Monitor && frm.paramPanel.Visible, 5000));
+                    Ui.Pump(() => false, 500);
+                    xdotool("key Return");
+                    Assert.True(Ui.Pump(() => Config.Status == Config.RecordStatus.Record, 5000));
+                    Ui.Close(frm);
+                }
+            }
+            finally
+            {
+                wm.Kill();
+            }
+        }
+
         private static string clipboardTargets()
         {
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("xclip", "-selection clipboard -t TARGETS -o");
