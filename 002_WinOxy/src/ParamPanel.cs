@@ -98,7 +98,7 @@ namespace WinOxy
         {
             // Показанная панель не забирает клавиатуру у главного окна: Пробел, Enter и Esc
             // по-прежнему запускают монитор, запись и стоп.
-            bool keepFocus = value && !Visible && mainFrm.ContainsFocus;
+            bool keepFocus = value && mainFrm.ContainsFocus;
             base.SetVisibleCore(value);
             if (keepFocus)
             {
