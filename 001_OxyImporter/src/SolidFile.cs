@@ -405,7 +405,7 @@ namespace OxyImporter
             if (version > 1)
                 return (716);
             else
-                return (1656);
+                return (1416);
 
         }
     }

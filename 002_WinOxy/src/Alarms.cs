@@ -42,6 +42,8 @@ namespace WinOxy
             soundPulseAlarm = false;
             saturAlarm = false;
             soundSaturAlarm = false;
+            // A second ago, so the first pass toggles at once whatever the tick counter reads.
+            tickCount = Environment.TickCount - 1000;
 
             try
             {
@@ -89,7 +91,8 @@ namespace WinOxy
 
         void Work()
         {
-            while (threadWork)
+            // A loop whose thread a later Run has replaced ends, even if it missed the Stop between.
+            while (threadWork && ioThread == Thread.CurrentThread)
             {
                 // Exceptions are caught inside the loop, so one failed pass shows a message and
                 // the loop keeps running.
@@ -97,7 +100,6 @@ namespace WinOxy
                 {
                     int tickCurrent = Environment.TickCount;
                     // Int subtraction stays correct when Environment.TickCount wraps around.
-                    // Because tickCount starts at 0, the first pass usually toggles at once.
                     int tickDelta = tickCurrent - tickCount;
 
                     // The fill toggles every 250 ms, so an active alarm blinks with a period of
@@ -114,11 +116,11 @@ namespace WinOxy
 
                         if (fillPulse)
                         {
-                            wndPulse.BackColor = Color.Red;
+                            setBackColor(wndPulse, Color.Red);
                         }
                         else
                         {
-                            wndPulse.BackColor = SystemColors.Control;
+                            setBackColor(wndPulse, SystemColors.Control);
                         }
 
                         if (saturAlarm) fillSatur = !fillSatur;
@@ -126,11 +128,11 @@ namespace WinOxy
 
                         if (fillSatur)
                         {
-                            wndSatur.BackColor = Color.Red;
+                            setBackColor(wndSatur, Color.Red);
                         }
                         else
                         {
-                            wndSatur.BackColor = SystemColors.Control;
+                            setBackColor(wndSatur, SystemColors.Control);
                         }
 
                     }
@@ -149,8 +151,9 @@ namespace WinOxy
 
                     if (bBeep)
                     {
-                        Console.Beep(iFrequency, iDuration);
+                        // Cleared first, so a request made during the beep is played next.
                         bBeep = false;
+                        Console.Beep(iFrequency, iDuration);
                     }
 
                 }
@@ -174,6 +177,22 @@ namespace WinOxy
                 {
                     MessageBox.Show(ToString() + " Exception: " + e.Message);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The labels belong to the window's thread: the colour is set there once the label has a
+        /// window.
+        /// </summary>
+        void setBackColor(Label wnd, Color color)
+        {
+            if (wnd.InvokeRequired)
+            {
+                wnd.BeginInvoke(new MethodInvoker(delegate { wnd.BackColor = color; }));
+            }
+            else
+            {
+                wnd.BackColor = color;
             }
         }
 

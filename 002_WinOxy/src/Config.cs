@@ -190,12 +190,13 @@ namespace WinOxy
         /// Усиление на графах
         /// 0 - автоматическое усиление
         /// 1 - от 500%
-        /// 2 - от 200%
-        /// 3 - от 150%
-        /// 4 - от 100%
-        /// 5 - от 75%
-        /// 6 - от 50%
-        /// 7 - от 25%
+        /// 2 - от 250%
+        /// 3 - от 200%
+        /// 4 - от 150%
+        /// 5 - от 100%
+        /// 6 - от 75%
+        /// 7 - от 50%
+        /// 8 - от 25%
         /// </summary>
         public static int GainCode = (int)OxyPlotGain.Gain75;
         /// <summary>
@@ -291,7 +292,7 @@ namespace WinOxy
 
         /// <summary>
         /// The numeric values, not the names, are what Config.GainCode holds, because it is
-        /// assigned through an (int) cast. They follow the 0–7 list in the GainCode comment, with 0
+        /// assigned through an (int) cast. They follow the 0–8 list in the GainCode comment, with 0
         /// meaning automatic gain. Renumbering a member changes what an existing GainCode value
         /// selects.
         /// </summary>
@@ -308,31 +309,31 @@ namespace WinOxy
             /// <summary>
             /// Усиление от 250%
             /// </summary>
-            Gain250 = 1,
+            Gain250 = 2,
             /// <summary>
             /// Усиление от 200%
             /// </summary>
-            Gain200 = 2,
+            Gain200 = 3,
             /// <summary>
             /// Усиление от 150%
             /// </summary>
-            Gain150 = 3,
+            Gain150 = 4,
             /// <summary>
             /// Усиление от 100%
             /// </summary>
-            Gain100 = 4,
+            Gain100 = 5,
             /// <summary>
             /// Усиление от 75%
             /// </summary>
-            Gain75 = 5,
+            Gain75 = 6,
             /// <summary>
             /// Усиление от 50%
             /// </summary>
-            Gain50 = 6,
+            Gain50 = 7,
             /// <summary>
             /// Усиление от 25%
             /// </summary>
-            Gain25 = 7,
+            Gain25 = 8,
         };
         /// <summary>
         /// Config.SpeedCode stores these as plain int through an (int) cast. For example, the

@@ -141,6 +141,7 @@ namespace WinOxy
             catch (Exception e)
             {
                 MessageBox.Show(this.ToString() + " Exception: " + e.Message);
+                return false;
             }
             return true;
         }
@@ -213,7 +214,8 @@ namespace WinOxy
 
         internal bool CloseDocument(bool isNeedSave)
         {
-            if (docFile.SafeFileHandle.IsClosed)
+            // A document whose file was never made, or is closed already, has nothing to close.
+            if (docFile == null || !docFile.CanRead || docFile.SafeFileHandle.IsClosed)
             {
                 return false;
             }
@@ -257,7 +259,9 @@ namespace WinOxy
                 {
                     if (this.Fragments.Count > 0)
                     {
-                        if (this.Header.FragListOffset == 0)
+                        // A list that has grown since it was placed moves to the end of the file,
+                        // so that it overwrites nothing after it.
+                        if (this.Header.FragListOffset == 0 || this.Fragments.Count > this.Header.FragNmb)
                         {
                             //первый раз записываем список фрагментов
                             this.Header.FragListOffset = (int)docFile.Length;
@@ -278,7 +282,7 @@ namespace WinOxy
                     //если необходимо сохранить список трендов
                     if (this.Trends.Count > 0)
                     {
-                        if (this.Header.TrendsOffset == 0)
+                        if (this.Header.TrendsOffset == 0 || this.Trends.Count > this.Header.TrendNmb)
                         {
                             //первый раз записываем список трендов
                             this.Header.TrendsOffset = (int)docFile.Length;
@@ -411,6 +415,7 @@ namespace WinOxy
             catch (Exception e)
             {
                 MessageBox.Show(this.ToString() + " Exception: " + e.Message);
+                return false;
             }
             return true;
         }

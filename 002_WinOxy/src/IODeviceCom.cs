@@ -26,6 +26,7 @@ namespace WinOxy
         private Stack<byte> pocketData;
         byte btOLD;
         long btNums;
+        byte btLast;    // the last byte read, kept from one read to the next
 
         internal IODeviceCom()
         {
@@ -49,6 +50,9 @@ namespace WinOxy
                 // Resets the idle counter so the timeout in Work starts counting from zero after
                 // each start.
                 iTimeout = 0;
+                // Two seconds back, so the first pass of Work sends a status request at once,
+                // whatever the tick counter reads.
+                tickCount = Environment.TickCount - 2000;
                 ThreadStart doIO = new ThreadStart(this.Work);
                 ioThread = new Thread(doIO);
                 ioThread.Name = "OxyIOThread";
@@ -196,7 +200,8 @@ namespace WinOxy
 
         /// <summary>
         /// Polling loop. It sends a status request at most once a second, drains the port, and cuts
-        /// frames at each 04 C6 trailer. Exceptions are reported and the loop keeps running.
+        /// frames at each 04 C6 trailer. A timeout is reported and the loop keeps running; another
+        /// exception is reported and ends it.
         /// </summary>
         private void Work()
         {
@@ -212,7 +217,7 @@ namespace WinOxy
                     //Опрос статуса устройства 1 раз в секунду
                     ts = Environment.TickCount;
                     // The int difference stays correct across the wrap of Environment.TickCount.
-                    // tickCount starts at 0, so the first pass sends a request at once.
+                    // Run sets tickCount back, so the first pass sends a request at once.
                     dTime = ts - tickCount;
                     if (dTime > 1000)
                     {
@@ -240,16 +245,15 @@ namespace WinOxy
                                         pocketData.Push(pocket[i]);
                                     }
                                     //Сжигание пакетов
-                                    if (i > 0)
+                                    // 04 C6 are the last two bytes of every frame (see
+                                    // SendCommand); the 04 may end the previous read. They may
+                                    // also appear inside a payload, and checkPocket then rejects
+                                    // or restores the bytes.
+                                    if ((pocket[i] == 0xC6) && (btLast == 0x04))
                                     {
-                                        // 04 C6 are the last two bytes of every frame (see
-                                        // SendCommand). They may also appear inside a payload, and
-                                        // checkPocket then rejects or restores the bytes.
-                                        if ((pocket[i] == 0xC6) && (pocket[i - 1] == 0x04))
-                                        {
-                                            checkPocket();
-                                        }
+                                        checkPocket();
                                     }
+                                    btLast = pocket[i];
                                 }
                             }
                         }
@@ -300,10 +304,14 @@ namespace WinOxy
                 }
                 catch (InvalidOperationException e)
                 {
+                    // The port is gone (e.g. the adapter was unplugged): the loop ends after one
+                    // message.
+                    threadWork = false;
                     MessageBox.Show(this.ToString() + " InvalidOperationException: " + e.Message);
                 }
                 catch (Exception e)
                 {
+                    threadWork = false;
                     MessageBox.Show(this.ToString() + " Exception: " + e.Message);
                 }
             }

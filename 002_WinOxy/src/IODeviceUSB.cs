@@ -6,6 +6,8 @@ namespace WinOxy
 {
     partial class IODeviceUSB
     {
+        private byte btLast;    // последний прочитанный байт, хранится до следующего чтения
+
         /// <summary>
         /// Цикл чтения, как IODeviceCom.Work для последовательного порта: раз в секунду запрос
         /// статуса, чтение очереди микросхемы, разрезание кадров по концовке 04 C6 и тайм-аут
@@ -46,10 +48,12 @@ namespace WinOxy
                                 {
                                     pocketData.Push(pocket[i]);
                                 }
-                                if (i > 0 && pocket[i] == 0xc6 && pocket[i - 1] == 0x04)
+                                // Байт 04 мог закончить прошлое чтение.
+                                if (pocket[i] == 0xc6 && btLast == 0x04)
                                 {
                                     checkPocket();
                                 }
+                                btLast = pocket[i];
                             }
                         }
                     }

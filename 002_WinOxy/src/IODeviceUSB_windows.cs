@@ -46,6 +46,9 @@ namespace WinOxy
                 // so the first frame is not mixed with old data.
                 Purge();
                 iTimeout = 0;
+                // Two seconds back, so the first pass of Work sends a status request at once,
+                // whatever the tick counter reads.
+                tickCount = Environment.TickCount - 2000;
                 ThreadStart ts = new ThreadStart(Work);
                 ioThread = new Thread(ts);
                 ioThread.Name = "OxyIOThread";
@@ -230,8 +233,8 @@ namespace WinOxy
         }
 
         /// <summary>
-        /// The handle is zeroed only if both reset and close succeed; otherwise it is kept and
-        /// IsOpen stays true.
+        /// The device is closed even when its reset fails. The handle is zeroed only if the close
+        /// succeeds; otherwise it is kept and IsOpen stays true.
         /// </summary>
         private void Close()
         {
@@ -242,8 +245,6 @@ namespace WinOxy
             {
                 void* p = ftDevice.ToPointer();
                 ftStatus = D2XXLib.FT_ResetDevice(p);
-                if (ftStatus != D2XXLib.FT_OK)
-                    return;
                 ftStatus = D2XXLib.FT_Close(p);
                 if (ftStatus != D2XXLib.FT_OK)
                     return;

@@ -289,9 +289,13 @@ namespace WinOxy
 					return;
 				}		
                 this.Cursor = Cursors.WaitCursor;
-                // The device is stopped here only when no acquisition view exists.
-                if (recordView == null)
+                // A running acquisition is stopped, and a fragment being recorded is stored.
+                if (recordView != null)
                 {
+                    if (Config.Status == Config.RecordStatus.Record && counterFragment > 0)
+                    {
+                        fragmentEnd();
+                    }
                     Config.Status = Config.RecordStatus.Stop;
                     if(io != null)
                         io.Stop();
@@ -1611,7 +1615,8 @@ namespace WinOxy
         #region record command
         internal void ItemCommandRecord(Command cmd)
         {
-            if ((Config.Status == Config.RecordStatus.Record) || (Config.Status == Config.RecordStatus.Stop))
+            if ((Config.Status == Config.RecordStatus.Record) || (Config.Status == Config.RecordStatus.Stop) ||
+                (Config.Status == Config.RecordStatus.Suppression))
             {
                 return;
             }
@@ -3061,8 +3066,8 @@ namespace WinOxy
             strVersion = strVersion.Remove(first, strVersion.Length - first); // remove 4th 
             first = strVersion.LastIndexOf('.');
             strVersion = strVersion.Remove(first, strVersion.Length - first); // remove build
-            // OpenSubKey does not create the key; it must already exist.
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey(@"Software\Ralvidor\WinOxy\" + strVersion, true);
+            // CreateSubKey opens the key, or creates it when the installer has not.
+            RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"Software\Ralvidor\WinOxy\" + strVersion);
             rk.SetValue("SamplingRate", Config.SamplingRate);
             rk.SetValue("CurrentPort", Config.CurrentPort);
             rk.SetValue("MonitorSize", Config.MonitorSize);
@@ -3273,11 +3278,8 @@ namespace WinOxy
                 return;
             }
             string conclusionPath = doc.DocPath;
-            // The conclusion path is the study path with trailing '.', 'o', 'x' and 'y' characters
-            // trimmed and .doc appended.
-            char[] charsToTrim = (".oxy").ToCharArray();
-            conclusionPath = conclusionPath.TrimEnd(charsToTrim);
-            conclusionPath += @".doc";
+            // The conclusion path is the study path with .doc in place of its extension.
+            conclusionPath = Path.ChangeExtension(conclusionPath, @".doc");
             if (File.Exists(conclusionPath))
             {
                 Process.Start(conclusionPath);
@@ -3306,9 +3308,7 @@ namespace WinOxy
                 if (newFile.Exists)
                 {
                     string destPath = doc.DocPath;
-                    char[] charsToTrim = (".oxy").ToCharArray();
-                    destPath = destPath.TrimEnd(charsToTrim);
-                    destPath += @".doc";
+                    destPath = Path.ChangeExtension(destPath, @".doc");
                     try
                     {
                         newFile.CopyTo(destPath, true);
@@ -3343,9 +3343,7 @@ namespace WinOxy
                 return;
             }
             string conclusionPath = doc.DocPath;
-            char[] charsToTrim = (".oxy").ToCharArray();
-            conclusionPath = conclusionPath.TrimEnd(charsToTrim);
-            conclusionPath += @".doc";
+            conclusionPath = Path.ChangeExtension(conclusionPath, @".doc");
             if (!File.Exists(conclusionPath))
             {
                 if (!conclusionCreateNew(false))

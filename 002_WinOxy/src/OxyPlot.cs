@@ -464,6 +464,9 @@ namespace WinOxy
 			}
 			paintDC.Clear(Color.White);
 			paintDC.DrawImageUnscaled(backBmp, new Rectangle(0, 0, rcRedraw.Width+1, rcRedraw.Height+1));
+			paintDC.Dispose();
+			dc.Dispose();
+			g.Dispose();
 				
 
 			// Restarting the sweep at the left edge after a layout change keeps the live trace
@@ -684,6 +687,7 @@ namespace WinOxy
                                triangle.AddLine(new Point(xPos + 3, yPos), new Point(xPos, yPos+10));
                                triangle.AddLine(new Point(xPos, yPos+10), new Point(xPos - 3, yPos));
                                paintDC.FillPath(brushGreen, triangle);
+                               triangle.Dispose();
                            }
                         
                         }
@@ -741,6 +745,7 @@ namespace WinOxy
 			paintDC.DrawRectangle(penBlack, r1);
 			paintDC.DrawString(s, fontSansSerif8, brushBlack, rcRedraw.Left + 1 + 9, rcArea.Height - iMargin + 1);
 			paintDC.DrawLine(penDarkGray, new Point(rcArea.Left, iMargin), new Point(rcArea.Right, iMargin));
+			paintDC.Dispose();
 			Invalidate(RcRedraw);
 
 			return sample;
@@ -831,6 +836,7 @@ namespace WinOxy
 					iChCount++;
 				}
 			}
+			paintDC.Dispose();
 
             // Вывод номера и окончания периода текущего фрагмента
 		   	OxyMainFrm oxyMainFrm = (OxyMainFrm)this.ParentForm;

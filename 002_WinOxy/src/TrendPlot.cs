@@ -303,13 +303,13 @@ namespace WinOxy
 					hScrollBar.Hide();
 				}
 			}
-			// A very small control can give a negative height or width. Fixed minimums keep the
-			// bitmap sizes and rcGraph usable.
-			if (rcArea.Height < 0)
+			// A very small control can give a height or width too small for the margins below.
+			// Fixed minimums keep the bitmap sizes and rcGraph usable.
+			if (rcArea.Height < 52)
 			{
 				rcArea.Height = 52;
 			}
-			if (rcArea.Width < 0)
+			if (rcArea.Width < 65)
 			{
 				rcArea.Width = 65;
 			}
@@ -371,6 +371,9 @@ namespace WinOxy
 			}
 			graphics3.Clear(Color.White);
 			graphics3.DrawImageUnscaled(backBmp, new Rectangle(0, 0, rcArea.Width + 1, rcArea.Height + 1));
+			graphics3.Dispose();
+			graphics2.Dispose();
+			graphics.Dispose();
 		}
 
 		private void drawBackDC(Graphics dc)
@@ -704,6 +707,7 @@ namespace WinOxy
 					}
 				}
 			}
+			graphics.Dispose();
 			Invalidate();
 		}
 
@@ -807,42 +811,42 @@ namespace WinOxy
 			}
 			for (int j = 0; j < counter; j++)
 			{
-				// When counter equals size-1, j+1 reaches the last slot. It stays in bounds
-				// because j stops before counter.
-				if (buffer[j] != 0 && buffer[j + 1] != 0 && coeff != 0f)
+				// Each pair joins the slot before j (the last slot for j = 0) to slot j, so the
+				// wrap from the last slot to slot 0 is drawn and the newest value ends the line.
+				if (buffer[(j + size - 1) % size] != 0 && buffer[j] != 0 && coeff != 0f)
 				{
 					if (viewType == Config.TrendViewType.Envelope)
 					{
-						int num11 = num - (int)((float)(buffer[j] - iMin) * coeff);
-						// These clamps add rcArea.Top, unlike the first pass.
-						if (num11 < rcArea.Top + rcGraph.Top + 1)
+						int num11 = num - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
+						if (num11 < rcGraph.Top + 1)
 						{
-							num11 = rcArea.Top + rcGraph.Top + 1;
+							num11 = rcGraph.Top + 1;
 						}
-						if (num11 > rcArea.Top + rcGraph.Top + rcGraph.Height - 1)
+						if (num11 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num11 = rcArea.Top + rcGraph.Top + rcGraph.Height - 1;
+							num11 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int num12 = num - (int)((float)(buffer[j + 1] - iMin) * coeff);
-						if (num12 < rcArea.Top + rcGraph.Top + 1)
+						int num12 = num - (int)((float)(buffer[j] - iMin) * coeff);
+						if (num12 < rcGraph.Top + 1)
 						{
-							num12 = rcArea.Top + rcGraph.Top + 1;
+							num12 = rcGraph.Top + 1;
 						}
-						if (num12 > rcArea.Top + rcGraph.Top + rcGraph.Height - 1)
+						if (num12 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num12 = rcArea.Top + rcGraph.Top + rcGraph.Height - 1;
+							num12 = rcGraph.Top + rcGraph.Height - 1;
 						}
 						graphics.DrawLine(plotPen, new Point(left + num6, num11), new Point(left + num6 + 1, num12));
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int num13 = num - (int)((float)(buffer[j] - iMin) * coeff);
+						int num13 = num - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
 						int num14 = rcGraph.Top + rcGraph.Height - 1;
 						graphics.DrawLine(plotPen, new Point(left + num6, num13), new Point(left + num6, num14));
 					}
 				}
 				num6++;
 			}
+			graphics.Dispose();
 			Invalidate();
 		}
 

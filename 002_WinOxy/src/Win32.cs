@@ -231,7 +231,7 @@ namespace WinOxy
             // GetHbitmap creates a separate GDI bitmap. The window is printed into it, not into
             // the managed bitmap.
             IntPtr srcHDC = bitmap.GetHbitmap();
-            SelectObject(hDC, srcHDC);
+            IntPtr oldObject = SelectObject(hDC, srcHDC);
 
             try
             {
@@ -249,8 +249,9 @@ namespace WinOxy
             {
             }
 
-            // The order matters here. The GDI bitmap is deleted before the HDC is returned to
-            // Graphics, and Graphics is disposed before the Bitmap it wraps.
+            // The order matters here. The GDI bitmap is taken out of the DC and deleted before the
+            // HDC is returned to Graphics, and Graphics is disposed before the Bitmap it wraps.
+            SelectObject(hDC, oldObject);
             Win32.DeleteObject(srcHDC);
             // free unmanaged DC
             g.ReleaseHdc(hDC);

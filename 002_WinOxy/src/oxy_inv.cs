@@ -241,12 +241,13 @@ namespace WinOxy
         }
         /// <summary>
         /// The sizes are fixed constants and are not measured from the stream. For version above 1:
-        /// 700 text bytes + 2 × 8 for the dates = 716.
+        /// 700 text bytes + 2 × 8 for the dates = 716. The legacy 1416 counts the text at 2 bytes
+        /// per char.
         /// </summary>
         internal int GetSize(short version)
         {
             if (version > 1) { return 716; }
-            else { return 1656; }
+            else { return 1416; }
         }
     }
     #endregion

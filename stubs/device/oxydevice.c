@@ -12,7 +12,8 @@
  * sound (EC 01), restart (CF FF) and power off (EC 80); silent or powered off, it answers
  * nothing. Lines on standard input change its state:
  *   ok | nosensor | nopatient | battery10 | battery2 | silent | resume | powerkey |
- *   limits <spo2 low> <spo2 high> <pulse low> <pulse high> | pulse <bpm> | spo2 <%> | block
+ *   limits <spo2 low> <spo2 high> <pulse low> <pulse high> | pulse <bpm> | spo2 <%> | block |
+ *   split (from then on each frame's last byte is written 20 ms after the rest)
  * Each command received is logged on standard output.
  */
 #define _GNU_SOURCE
@@ -38,6 +39,7 @@ static int master;
 static unsigned char seq;
 static int status;              /* low byte of the CF status word */
 static int silent, sound = 1;
+static int split;               /* each frame's last byte goes out apart, as a line may cut it */
 static int pulse = 72, spo2 = 97, pi = 37;
 static int limits[4] = { 85, 99, 55, 110 };
 static long clock_base;         /* seconds since 2000-01-01 when clock_set was taken */
@@ -80,8 +82,14 @@ static void send_frame(const unsigned char *payload, int length)
     t[4] = 0x04;
     t[5] = 0xC6;
     t[0] = control_sum(t + 1, 5);
-    if (write(master, frame, length + 6) < 0 && errno != EAGAIN)
+    int first = split ? length + 5 : length + 6;
+    if (write(master, frame, first) < 0 && errno != EAGAIN)
         perror("write");         /* a full terminal (nobody reading) drops the frame */
+    if (split) {
+        usleep(20000);          /* the host reads the frame without its C6 first */
+        if (write(master, frame + first, 1) < 0 && errno != EAGAIN)
+            perror("write");
+    }
 }
 
 static void send_word(int word)
@@ -242,6 +250,7 @@ static void read_stdin(void)
     else if (!strncmp(line, "resume", 6)) silent = 0;
     else if (!strncmp(line, "powerkey", 8)) { send_word(0xEC80); silent = 2; }
     else if (!strncmp(line, "block", 5)) new_block();
+    else if (!strncmp(line, "split", 5)) split = 1;
     else if (sscanf(line, "limits %d %d %d %d", &a, &b, &c, &d) == 4)
         limits[0] = a, limits[1] = b, limits[2] = c, limits[3] = d;
     else if (sscanf(line, "pulse %d", &a) == 1) pulse = a;

@@ -181,6 +181,14 @@ namespace OxyTests
                 Assert.False(Ui.Pump(() => !notice.Visible, 3000));
                 device.Tell("resume");
                 Assert.True(Ui.Pump(() => !notice.Visible, 4000));
+                // A frame whose last byte comes in the next read is still taken.
+                device.Tell("split");
+                device.Tell("nosensor");
+                Assert.True(Ui.Pump(() => notice.Visible && notice.Controls.OfType<Label>().Single().Text.StartsWith("Отсутствует или неисправен датчик"), 4000));
+                // The port gone: one message, not one on every pass.
+                device.Dispose();
+                Ui.Pump(() => false, 3000);
+                Assert.Single(Ui.Messages, m => m.Contains("IODeviceCom"));
                 Ui.Close(frm);
             }
         }

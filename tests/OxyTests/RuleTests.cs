@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using CommandManagement;
 using WinOxy;
@@ -39,8 +41,51 @@ namespace OxyTests
             panel.Clear(true);
             Assert.False(panel.alarms.saturAlarm);
             Config.PulseAlarm = true;
+
+            // The flashing runs on the window's thread, and a loop that a restart replaced ends.
+            panel.Show();
+            Label pulse = Ui.Field<Label>(panel, "labelPulse");
+            int windowThread = Thread.CurrentThread.ManagedThreadId;
+            bool red = false, otherThread = false;
+            pulse.BackColorChanged += delegate
+            {
+                red |= pulse.BackColor == Color.Red;
+                otherThread |= Thread.CurrentThread.ManagedThreadId != windowThread;
+            };
+            panel.Run();
+            panel.ShowCurrentPulse(200);
+            Assert.True(Ui.Pump(() => red, 2000));
+            Assert.False(otherThread);
+            Thread replaced = Ui.Field<Thread>(panel.alarms, "ioThread");
+            panel.Stop();
+            panel.Run();
+            Assert.True(Ui.Pump(() => !replaced.IsAlive, 2000));
             Config.NoSoundError = false;
             Ui.Close(frm);
+        }
+
+        [Fact]
+        public void AStudyKeepsWhatIsAddedAfterItsSaveAndAFileThatCannotBeMadeFails()
+        {
+            Ui.Install("USB");
+            string path = StartTests.MakeStudy("Ivanov");
+            Document doc = new Document(1, path);
+            Assert.True(doc.OpenDocument());
+            doc.AddFragment("Fragment 2", 300, 300, 0);
+            doc.AddTrend(80, 97, 40);
+            Assert.True(doc.CloseDocument(true));
+            Assert.False(doc.CloseDocument(true));
+            doc = new Document(2, path);
+            doc.OpenDocument();
+            Assert.Equal(2, doc.Fragments.Count);
+            Assert.Equal(4, doc.Trends.Count);
+            Assert.Equal(96, ((OxyTrend)doc.Trends[0]).SaturValue);
+            Assert.Equal(80, ((OxyTrend)doc.Trends[3]).PulseValue);
+            doc.CloseDocument(false);
+
+            Document nowhere = new Document(3, "/nonexistent/study.oxy");
+            Assert.False(nowhere.CreateDocument(new OxyInvInfo(""), false));
+            Assert.False(nowhere.CloseDocument(true));
         }
 
         [Fact]

@@ -46,6 +46,10 @@ namespace OxyTests
             OxyMainFrm frm = Ui.Start();
             Assert.Null(frm.GetActiveView());
             Assert.Equal(Config.RecordStatus.Suppression, Config.Status);
+            // Enter with no study records nothing.
+            frm.ItemCommandRecord(null);
+            Assert.Equal(Config.RecordStatus.Suppression, Config.Status);
+            Assert.Equal(0, frm.GetFragmentCounter());
             Ui.Close(frm);
 
             string study = MakeStudy("Ivanov");

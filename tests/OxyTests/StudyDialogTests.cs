@@ -132,6 +132,15 @@ namespace OxyTests
             });
             Ui.Click(frm, "viewPlotColorsMenuItem");
             Assert.Equal(Color.Red.ToArgb(), frm.GetCurrentDocument().Montage.PulseColor);
+
+            // A trend plot narrower than its margins still lays out.
+            Exception thrown = null;
+            System.Threading.ThreadExceptionEventHandler caught = (s, e) => thrown = e.Exception;
+            Application.ThreadException += caught;
+            view.plotPulse.Dock = DockStyle.None;
+            view.plotPulse.Width = 20;
+            Application.ThreadException -= caught;
+            Assert.Null(thrown);
             Ui.Close(frm);
         }
 
@@ -140,6 +149,8 @@ namespace OxyTests
         {
             Ui.Install("USB");
             OxyMainFrm frm = Ui.Start();
+            // Options are saved also where the installer made no key.
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Ralvidor\WinOxy", false);
             Ui.OnDialog<OptionsDlg>(d =>
             {
                 Ui.Field<NumericUpDown>(d, "numPulseUp").Value = 130;

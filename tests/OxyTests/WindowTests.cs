@@ -27,6 +27,27 @@ namespace OxyTests
             Assert.True(Ui.Pump(() => frm.IsDisposed, 5000));
             Assert.Equal("Закончить работу с программой?", question);
             frm.paramPanel.Dispose();
+
+            // Exit while recording stops the device and keeps the fragment being recorded.
+            using (Device device = new Device())
+            {
+                Ui.Install(device.Port);
+                frm = Ui.Start();
+                frm.ItemCommandMonitor(null);
+                frm.ItemCommandRecord(null);
+                Document recorded = frm.GetCurrentDocument();
+                Assert.True(Ui.Pump(() => recorded.Header.SampleNmb >= 100, 5000));
+                Ui.OnDialog<ExitDlg>(d => Ui.ClickButton(d, "ОК"));
+                Ui.Click(frm, "exitMenuItem");
+                Assert.True(Ui.Pump(() => frm.IsDisposed, 5000));
+                Assert.Null(frm.io);
+                Document saved = new Document(2, recorded.DocPath);
+                saved.OpenDocument();
+                Assert.Single(saved.Fragments);
+                saved.CloseDocument(false);
+                frm.paramPanel.Stop();
+                frm.paramPanel.Dispose();
+            }
         }
 
         private static System.Diagnostics.Process run(string program, string arguments, bool readOutput = false)
