@@ -300,6 +300,7 @@ namespace WinOxy
                     if(io != null)
                         io.Stop();
                     io = null;
+                    paramPanel.Stop();
                 }
                 this.Cursor = Cursors.Default;
 				// Every open study is closed with the save choice from the exit dialog.
