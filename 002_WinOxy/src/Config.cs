@@ -198,7 +198,7 @@ namespace WinOxy
         /// 7 - от 50%
         /// 8 - от 25%
         /// </summary>
-        public static int GainCode = (int)OxyPlotGain.Gain75;
+        public static int GainCode = (int)OxyPlotGain.Gain100;
         /// <summary>
         /// Скорость отображения графиков
         /// 0 - 25 мм/c

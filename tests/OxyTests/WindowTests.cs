@@ -96,7 +96,10 @@ namespace OxyTests
                 Assert.True(first.WaitForExit(10000));
 
                 System.Diagnostics.Process second = run("mono", "\"" + typeof(OxyMainFrm).Assembly.Location + "\"");
-                string geometry = xdotool("search --sync --name ^WinOxy$ getwindowgeometry");
+                xdotool("search --sync --name ^WinOxy$");
+                // The window may show before it takes its saved size.
+                string geometry = "";
+                Ui.Pump(() => (geometry = xdotool("search --name ^WinOxy$ getwindowgeometry")).Contains("Geometry: 1000x700"), 5000);
                 second.Kill();
                 Assert.Contains("Geometry: 1000x700", geometry);
 
