@@ -1,5 +1,5 @@
 #!/bin/sh
-# Starts WinOxy (built by `make -C stubs && dotnet build 002_WinOxy`) with the stand-ins:
+# Starts WinOxy (built by `make -C stubs && dotnet build WinOxy`) with the stand-ins:
 # the installer's registry keys when missing, the oximeter stand-in on /dev/ttyUSB7 (also the
 # USB device, through OXY_DEVICE), the serial line's stand-in, the desktop's document opening
 # and the patient database. Arguments go to WinOxy: none, -new, a study path, -mdbs <path>.
@@ -19,4 +19,4 @@ if [ ! -e "$OXY_DEVICE" ]; then
     sleep 0.5
 fi
 export PATH="$here/desktop:$PATH" MONO_IOMAP=all LD_PRELOAD="$here/build/libptyserial.so $here/build/libdesktop.so"
-exec mono "$here/../002_WinOxy/bin/Debug/net48/WinOxy.exe" "$@"
+exec mono "$here/../WinOxy/bin/Debug/net48/WinOxy.exe" "$@"

@@ -81,7 +81,7 @@ namespace OxyTests
         public void ImporterWritesTheStudyInItsOrderAndNothingWithoutOne()
         {
             string study = MakeStudy("Ivanov");
-            string exe = Path.Combine(Ui.RepoPath("001_OxyImporter"), "bin", "Debug", "net48", "OxyImporter.exe");
+            string exe = Path.Combine(Ui.RepoPath("OxyImporter"), "bin", "Debug", "net48", "OxyImporter.exe");
             string output = Path.Combine(Path.GetDirectoryName(exe), "OxyData.imp");
 
             Importer.Run(exe, study);
