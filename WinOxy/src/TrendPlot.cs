@@ -356,23 +356,23 @@ namespace WinOxy
 			// and then blitted in OnPaint.
 			Graphics graphics = CreateGraphics();
 			backBmp = new Bitmap(rcArea.Width + 1, rcArea.Height + 1, graphics);
-			Graphics graphics2 = Graphics.FromImage(backBmp);
+			Graphics backGraphics = Graphics.FromImage(backBmp);
 			if (Config.AntiAlyasing)
 			{
-				graphics2.SmoothingMode = SmoothingMode.AntiAlias;
+				backGraphics.SmoothingMode = SmoothingMode.AntiAlias;
 			}
-			graphics2.Clear(Color.White);
-			drawBackDC(graphics2);
+			backGraphics.Clear(Color.White);
+			drawBackDC(backGraphics);
 			paintBmp = new Bitmap(rcArea.Width + 1, rcArea.Height + 1, graphics);
-			Graphics graphics3 = Graphics.FromImage(paintBmp);
+			Graphics paintGraphics = Graphics.FromImage(paintBmp);
 			if (Config.AntiAlyasing)
 			{
-				graphics3.SmoothingMode = SmoothingMode.AntiAlias;
+				paintGraphics.SmoothingMode = SmoothingMode.AntiAlias;
 			}
-			graphics3.Clear(Color.White);
-			graphics3.DrawImageUnscaled(backBmp, new Rectangle(0, 0, rcArea.Width + 1, rcArea.Height + 1));
-			graphics3.Dispose();
-			graphics2.Dispose();
+			paintGraphics.Clear(Color.White);
+			paintGraphics.DrawImageUnscaled(backBmp, new Rectangle(0, 0, rcArea.Width + 1, rcArea.Height + 1));
+			paintGraphics.Dispose();
+			backGraphics.Dispose();
 			graphics.Dispose();
 		}
 
@@ -395,54 +395,54 @@ namespace WinOxy
 				dtInvTime = new DateTime(document.Investigation.InvDateTime.Ticks);
 				dtInvTime = dtInvTime.AddSeconds(hScrollBar.Value * document.Header.TrendsInterval);
 			}
-			int top = rcGraph.Top + rcGraph.Height;
-			dc.FillRectangle(brushBack, new Rectangle(1, top + 1, rcArea.Right - rcArea.Left - 4, 20));
-			int top2 = rcGraph.Top;
+			int bottom = rcGraph.Top + rcGraph.Height;
+			dc.FillRectangle(brushBack, new Rectangle(1, bottom + 1, rcArea.Right - rcArea.Left - 4, 20));
+			int top = rcGraph.Top;
 			dc.FillRectangle(brushBack, new Rectangle(1, 1, rcArea.Right - rcArea.Left - 4, 20));
-			float num = 0f;
-			float num2 = 0f;
+			float labelWidth = 0f;
+			float labelHeight = 0f;
 			string text = "";
-			DateTime dateTime = dtBegin;
-			int second = dateTime.Second;
+			DateTime bottomTime = dtBegin;
+			int bottomTick = bottomTime.Second;
 			// Gives the offset to the first whole-minute tick as minus the current second, e.g.
 			// second 45 gives -45. It is divided by TrendsInterval (seconds per pixel), and ticks
 			// then follow every 60 pixels.
-			second = second / 60 * 60 - second;
-			second /= document.Header.TrendsInterval;
-			for (int i = second; i < rcGraph.Width; i += 60)
+			bottomTick = bottomTick / 60 * 60 - bottomTick;
+			bottomTick /= document.Header.TrendsInterval;
+			for (int i = bottomTick; i < rcGraph.Width; i += 60)
 			{
 				if (i >= 0)
 				{
-					dc.DrawLine(darkGrayPen, new Point(rcGraph.Left + i, top), new Point(rcGraph.Left + i, top + 5));
-					text = dateTime.ToString("t");
-					num = dc.MeasureString(text, font).Width;
+					dc.DrawLine(darkGrayPen, new Point(rcGraph.Left + i, bottom), new Point(rcGraph.Left + i, bottom + 5));
+					text = bottomTime.ToString("t");
+					labelWidth = dc.MeasureString(text, font).Width;
 					// A label is skipped when half its width would run past the right edge of the
 					// graph.
-					if ((float)(rcGraph.Left + i) < (float)rcGraph.Right - num / 2f)
+					if ((float)(rcGraph.Left + i) < (float)rcGraph.Right - labelWidth / 2f)
 					{
-						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + i) - num / 2f + 1f, top + 7));
+						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + i) - labelWidth / 2f + 1f, bottom + 7));
 					}
 				}
-				dateTime = dateTime.AddMinutes(1 * document.Header.TrendsInterval);
+				bottomTime = bottomTime.AddMinutes(1 * document.Header.TrendsInterval);
 			}
-			DateTime dateTime2 = dtInvTime;
-			int second2 = dateTime2.Second;
-			second2 = second2 / 60 * 60 - second2;
-			second2 /= document.Header.TrendsInterval;
-			for (int j = second2; j < rcGraph.Width; j += 60)
+			DateTime topTime = dtInvTime;
+			int topTick = topTime.Second;
+			topTick = topTick / 60 * 60 - topTick;
+			topTick /= document.Header.TrendsInterval;
+			for (int j = topTick; j < rcGraph.Width; j += 60)
 			{
 				if (j >= 0)
 				{
-					dc.DrawLine(darkGrayPen, new Point(rcGraph.Left + j, top2 - 1), new Point(rcGraph.Left + j, top2 - 5));
-					text = dateTime2.ToString("t");
-					num = dc.MeasureString(text, font).Width;
-					num2 = dc.MeasureString(text, font).Height;
-					if ((float)(rcGraph.Left + j) < (float)rcGraph.Right - num / 2f)
+					dc.DrawLine(darkGrayPen, new Point(rcGraph.Left + j, top - 1), new Point(rcGraph.Left + j, top - 5));
+					text = topTime.ToString("t");
+					labelWidth = dc.MeasureString(text, font).Width;
+					labelHeight = dc.MeasureString(text, font).Height;
+					if ((float)(rcGraph.Left + j) < (float)rcGraph.Right - labelWidth / 2f)
 					{
-						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + j) - num / 2f + 1f, (float)top2 - num2 - 6f));
+						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + j) - labelWidth / 2f + 1f, (float)top - labelHeight - 6f));
 					}
 				}
-				dateTime2 = dateTime2.AddMinutes(1 * document.Header.TrendsInterval);
+				topTime = topTime.AddMinutes(1 * document.Header.TrendsInterval);
 			}
 		}
 
@@ -472,33 +472,33 @@ namespace WinOxy
 				{
 					return;
 				}
-				string text = "---";
-				string text2 = "---";
-				string text3 = "---";
+				string saturText = "---";
+				string pulseText = "---";
+				string piText = "---";
 				// Maps the cursor column to a trend index through the scroll offset. Past the end
 				// of the data the readout stays "---".
-				int num = mouseX - rcGraph.Left + hScrollBar.Value;
-				if (num < document.Trends.Count)
+				int trendIndex = mouseX - rcGraph.Left + hScrollBar.Value;
+				if (trendIndex < document.Trends.Count)
 				{
-					object obj = document.Trends[num];
+					object obj = document.Trends[trendIndex];
 					OxyTrend oxyTrend = (OxyTrend)((obj is OxyTrend) ? obj : null);
 					if (oxyTrend.SaturValue > 0)
 					{
-						text = oxyTrend.SaturValue.ToString();
+						saturText = oxyTrend.SaturValue.ToString();
 					}
 					if (oxyTrend.PulseValue > 0)
 					{
-						text2 = oxyTrend.PulseValue.ToString();
+						pulseText = oxyTrend.PulseValue.ToString();
 					}
 					if (oxyTrend.PIValue > 0)
 					{
 						// PI is stored in tenths, so 57 shows as "5.7".
-						text3 = ((float)oxyTrend.PIValue * 0.1).ToString("N1");
+						piText = ((float)oxyTrend.PIValue * 0.1).ToString("N1");
 					}
 				}
 				Form parentForm = ParentForm;
 				OxyMainFrm oxyMainFrm = (OxyMainFrm)((parentForm is OxyMainFrm) ? parentForm : null);
-				oxyMainFrm.SetTrendValueInTexts(text, text2, text3);
+				oxyMainFrm.SetTrendValueInTexts(saturText, pulseText, piText);
 			}
 		}
 
@@ -517,7 +517,7 @@ namespace WinOxy
 			graphics.DrawImage(backBmp, 0, 0);
 			counter = hScrollBar.Value;
 			int left = rcGraph.Left;
-			int num = rcGraph.Top + rcGraph.Height;
+			int bottom = rcGraph.Top + rcGraph.Height;
 			iMin = 200;
 			iMax = 0;
 			// Zero means no reading, so it is left out of the min/max. The scale covers the whole
@@ -525,26 +525,26 @@ namespace WinOxy
 			for (int i = 0; i < document.Trends.Count; i++)
 			{
 				OxyTrend oxyTrend = (OxyTrend)document.Trends[i];
-				short num2 = 0;
+				short value = 0;
 				if (trendType == Config.TrendType.Pulse)
 				{
-					num2 = oxyTrend.PulseValue;
+					value = oxyTrend.PulseValue;
 				}
 				if (trendType == Config.TrendType.Satur)
 				{
-					num2 = oxyTrend.SaturValue;
+					value = oxyTrend.SaturValue;
 				}
 				if (trendType == Config.TrendType.PI)
 				{
-					num2 = oxyTrend.PIValue;
+					value = oxyTrend.PIValue;
 				}
-				if (num2 < iMin && num2 != 0)
+				if (value < iMin && value != 0)
 				{
-					iMin = num2;
+					iMin = value;
 				}
-				if (num2 > iMax && num2 != 0)
+				if (value > iMax && value != 0)
 				{
-					iMax = num2;
+					iMax = value;
 				}
 			}
 			// Pads and rounds the range to tens, e.g. min 63 gives (58/10)*10=50 and max 97 gives
@@ -577,96 +577,96 @@ namespace WinOxy
 				coeff = 1f;
 			}
 			drawBottomAndTopText(graphics);
-			float num3 = 0f;
-			float num4 = 0f;
+			float labelWidth = 0f;
+			float labelHeight = 0f;
 			string text = "";
-			int num5 = 10;
+			int step = 10;
 			// The later checks override the earlier ones, so a range under 10 still gets a step of
 			// 5. In effect the step is 5 for ranges of 20 or less, 10 up to 50, 20 up to 90, and
 			// 40 above that.
 			if (iMax - iMin < 10)
 			{
-				num5 = 1;
+				step = 1;
 			}
 			if (iMax - iMin <= 20)
 			{
-				num5 = 5;
+				step = 5;
 			}
 			if (iMax - iMin > 50)
 			{
-				num5 = 20;
+				step = 20;
 			}
 			if (iMax - iMin > 90)
 			{
-				num5 = 40;
+				step = 40;
 			}
-			int num6 = iMax;
-			while (num6 >= iMin)
+			int mark = iMax;
+			while (mark >= iMin)
 			{
-				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, num - (int)((float)(num6 - iMin) * coeff)), new Point(rcGraph.Left - 1, num - (int)((float)(num6 - iMin) * coeff)));
-				text = ((trendType != Config.TrendType.PI) ? num6.ToString() : (num6 * 0.1).ToString("N1"));
-				num3 = graphics.MeasureString(text, font).Width;
-				num4 = graphics.MeasureString(text, font).Height;
-				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - num3, (float)(num - (int)((float)(num6 - iMin) * coeff)) - num4 / 2f + 1f));
-				num6 -= num5;
+				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((float)(mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((float)(mark - iMin) * coeff)));
+				text = ((trendType != Config.TrendType.PI) ? mark.ToString() : (mark * 0.1).ToString("N1"));
+				labelWidth = graphics.MeasureString(text, font).Width;
+				labelHeight = graphics.MeasureString(text, font).Height;
+				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - labelWidth, (float)(bottom - (int)((float)(mark - iMin) * coeff)) - labelHeight / 2f + 1f));
+				mark -= step;
 			}
-			int num7 = 0;
+			int column = 0;
 			// This moves one pixel up so zero-height bars and lines sit inside the bottom border.
-			num--;
-			short num8 = 0;
-			int num9 = counter;
-			while (num9 < counter + rcGraph.Width - 1 && num9 < document.Trends.Count)
+			bottom--;
+			short prevValue = 0;
+			int trendIndex = counter;
+			while (trendIndex < counter + rcGraph.Width - 1 && trendIndex < document.Trends.Count)
 			{
-				OxyTrend oxyTrend2 = (OxyTrend)document.Trends[num9];
-				short num10 = 0;
+				OxyTrend oxyTrend = (OxyTrend)document.Trends[trendIndex];
+				short value = 0;
 				if (trendType == Config.TrendType.Pulse)
 				{
-					num10 = oxyTrend2.PulseValue;
+					value = oxyTrend.PulseValue;
 				}
 				if (trendType == Config.TrendType.Satur)
 				{
-					num10 = oxyTrend2.SaturValue;
+					value = oxyTrend.SaturValue;
 				}
 				if (trendType == Config.TrendType.PI)
 				{
-					num10 = oxyTrend2.PIValue;
+					value = oxyTrend.PIValue;
 				}
-				if (num10 != 0 && coeff != 0f)
+				if (value != 0 && coeff != 0f)
 				{
 					// The envelope joins each value to the previous non-empty one. A zero before
 					// it breaks the line, so gaps in the data show as gaps.
-					if (viewType == Config.TrendViewType.Envelope && num8 != 0)
+					if (viewType == Config.TrendViewType.Envelope && prevValue != 0)
 					{
-						int num11 = num - (int)((float)(num8 - iMin) * coeff);
-						if (num11 < rcGraph.Top + 1)
+						int y1 = bottom - (int)((float)(prevValue - iMin) * coeff);
+						if (y1 < rcGraph.Top + 1)
 						{
-							num11 = rcGraph.Top + 1;
+							y1 = rcGraph.Top + 1;
 						}
-						if (num11 > rcGraph.Top + rcGraph.Height - 1)
+						if (y1 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num11 = rcGraph.Top + rcGraph.Height - 1;
+							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int num12 = num - (int)((float)(num10 - iMin) * coeff);
-						if (num12 < rcGraph.Top + 1)
+						int y2 = bottom - (int)((float)(value - iMin) * coeff);
+						if (y2 < rcGraph.Top + 1)
 						{
-							num12 = rcGraph.Top + 1;
+							y2 = rcGraph.Top + 1;
 						}
-						if (num12 > rcGraph.Top + rcGraph.Height - 1)
+						if (y2 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num12 = rcGraph.Top + rcGraph.Height - 1;
+							y2 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						graphics.DrawLine(plotPen, new Point(left + num7, num11), new Point(left + num7 + 1, num12));
+						graphics.DrawLine(plotPen, new Point(left + column, y1), new Point(left + column + 1, y2));
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int num13 = num - (int)((float)(num10 - iMin) * coeff);
-						int num14 = rcGraph.Top + rcGraph.Height - 1;
-						graphics.DrawLine(plotPen, new Point(left + num7, num13), new Point(left + num7, num14));
+						int y = bottom - (int)((float)(value - iMin) * coeff);
+						int yBottom = rcGraph.Top + rcGraph.Height - 1;
+						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
 				}
-				num8 = num10;
-				num7++;
-				num9++;
+				prevValue = value;
+				column++;
+				trendIndex++;
 			}
 			if (document.Fragments.Count > 0)
 			{
@@ -674,31 +674,31 @@ namespace WinOxy
 				{
 					// Fragment start and size are in samples. Dividing by SamplingRate turns them
 					// into seconds, which is the trend index and the pixel column.
-					int num15 = fragment.StartTime / document.Header.SamplingRate;
-					int num16 = fragment.Size / document.Header.SamplingRate;
-					if (counter <= num15 && num15 <= counter + rcGraph.Width - 2)
+					int fragStart = fragment.StartTime / document.Header.SamplingRate;
+					int fragSize = fragment.Size / document.Header.SamplingRate;
+					if (counter <= fragStart && fragStart <= counter + rcGraph.Width - 2)
 					{
-						int num17 = rcGraph.Left + num15 - counter;
-						graphics.DrawLine(fragmentPen, new Point(num17 - 1, rcGraph.Top + 1), new Point(num17 - 1, rcGraph.Top + 4));
-						graphics.DrawLine(fragmentPen, new Point(num17, rcGraph.Top + 1), new Point(num17, rcGraph.Top + 7));
-						graphics.DrawLine(fragmentPen, new Point(num17 + 1, rcGraph.Top + 1), new Point(num17 + 1, rcGraph.Top + 4));
-						if (num17 + num16 <= rcGraph.Right - 2)
+						int x = rcGraph.Left + fragStart - counter;
+						graphics.DrawLine(fragmentPen, new Point(x - 1, rcGraph.Top + 1), new Point(x - 1, rcGraph.Top + 4));
+						graphics.DrawLine(fragmentPen, new Point(x, rcGraph.Top + 1), new Point(x, rcGraph.Top + 7));
+						graphics.DrawLine(fragmentPen, new Point(x + 1, rcGraph.Top + 1), new Point(x + 1, rcGraph.Top + 4));
+						if (x + fragSize <= rcGraph.Right - 2)
 						{
-							graphics.DrawLine(fragmentPen, new Point(num17, rcGraph.Top + 1), new Point(num17 + num16, rcGraph.Top + 1));
+							graphics.DrawLine(fragmentPen, new Point(x, rcGraph.Top + 1), new Point(x + fragSize, rcGraph.Top + 1));
 						}
 						else
 						{
-							graphics.DrawLine(fragmentPen, new Point(num17, rcGraph.Top + 1), new Point(rcGraph.Right - 2, rcGraph.Top + 1));
+							graphics.DrawLine(fragmentPen, new Point(x, rcGraph.Top + 1), new Point(rcGraph.Right - 2, rcGraph.Top + 1));
 						}
 					}
 					// A fragment that began before the visible window but reaches into it is drawn
 					// from the left edge for its remaining length.
-					if (num15 < counter && counter <= num15 + num16)
+					if (fragStart < counter && counter <= fragStart + fragSize)
 					{
-						int num18 = num16 - (counter - num15);
-						if (num18 <= rcGraph.Width - 2)
+						int restSize = fragSize - (counter - fragStart);
+						if (restSize <= rcGraph.Width - 2)
 						{
-							graphics.DrawLine(fragmentPen, new Point(rcGraph.Left, rcGraph.Top + 1), new Point(rcGraph.Left + num18, rcGraph.Top + 1));
+							graphics.DrawLine(fragmentPen, new Point(rcGraph.Left, rcGraph.Top + 1), new Point(rcGraph.Left + restSize, rcGraph.Top + 1));
 						}
 						else
 						{
@@ -724,7 +724,7 @@ namespace WinOxy
 			}
 			graphics.DrawImage(backBmp, 0, 0);
 			int left = rcGraph.Left;
-			int num = rcGraph.Top + rcGraph.Height;
+			int bottom = rcGraph.Top + rcGraph.Height;
 			if (iMin >= iMax)
 			{
 				iMin = minValue;
@@ -740,38 +740,38 @@ namespace WinOxy
 				coeff = 1f;
 			}
 			drawBottomAndTopText(graphics);
-			float num2 = 0f;
-			float num3 = 0f;
+			float labelWidth = 0f;
+			float labelHeight = 0f;
 			string text = "";
-			int num4 = 10;
+			int step = 10;
 			if (iMax - iMin < 10)
 			{
-				num4 = 1;
+				step = 1;
 			}
 			if (iMax - iMin <= 20)
 			{
-				num4 = 5;
+				step = 5;
 			}
 			if (iMax - iMin > 50)
 			{
-				num4 = 20;
+				step = 20;
 			}
 			if (iMax - iMin > 90)
 			{
-				num4 = 40;
+				step = 40;
 			}
-			int num5 = iMax;
-			while (num5 >= iMin)
+			int mark = iMax;
+			while (mark >= iMin)
 			{
-				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, num - (int)((float)(num5 - iMin) * coeff)), new Point(rcGraph.Left - 1, num - (int)((float)(num5 - iMin) * coeff)));
-				text = ((trendType != Config.TrendType.PI) ? num5.ToString() : (num5 * 0.1).ToString("N1"));
-				num2 = graphics.MeasureString(text, font).Width;
-				num3 = graphics.MeasureString(text, font).Height;
-				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - num2, (float)(num - (int)((float)(num5 - iMin) * coeff)) - num3 / 2f + 1f));
-				num5 -= num4;
+				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((float)(mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((float)(mark - iMin) * coeff)));
+				text = ((trendType != Config.TrendType.PI) ? mark.ToString() : (mark * 0.1).ToString("N1"));
+				labelWidth = graphics.MeasureString(text, font).Width;
+				labelHeight = graphics.MeasureString(text, font).Height;
+				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - labelWidth, (float)(bottom - (int)((float)(mark - iMin) * coeff)) - labelHeight / 2f + 1f));
+				mark -= step;
 			}
-			int num6 = 0;
-			num--;
+			int column = 0;
+			bottom--;
 			// The live buffer is circular and counter is the oldest slot. It is drawn from counter
 			// to the end and then from 0 to counter, so the newest value lands at the right.
 			for (int i = counter; i < size - 1; i++)
@@ -780,34 +780,34 @@ namespace WinOxy
 				{
 					if (viewType == Config.TrendViewType.Envelope)
 					{
-						int num7 = num - (int)((float)(buffer[i] - iMin) * coeff);
-						if (num7 < rcGraph.Top + 1)
+						int y1 = bottom - (int)((float)(buffer[i] - iMin) * coeff);
+						if (y1 < rcGraph.Top + 1)
 						{
-							num7 = rcGraph.Top + 1;
+							y1 = rcGraph.Top + 1;
 						}
-						if (num7 > rcGraph.Top + rcGraph.Height - 1)
+						if (y1 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num7 = rcGraph.Top + rcGraph.Height - 1;
+							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int num8 = num - (int)((float)(buffer[i + 1] - iMin) * coeff);
-						if (num8 < rcGraph.Top + 1)
+						int y2 = bottom - (int)((float)(buffer[i + 1] - iMin) * coeff);
+						if (y2 < rcGraph.Top + 1)
 						{
-							num8 = rcGraph.Top + 1;
+							y2 = rcGraph.Top + 1;
 						}
-						if (num8 > rcGraph.Top + rcGraph.Height - 1)
+						if (y2 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num8 = rcGraph.Top + rcGraph.Height - 1;
+							y2 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						graphics.DrawLine(plotPen, new Point(left + num6, num7), new Point(left + num6 + 1, num8));
+						graphics.DrawLine(plotPen, new Point(left + column, y1), new Point(left + column + 1, y2));
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int num9 = num - (int)((float)(buffer[i] - iMin) * coeff);
-						int num10 = rcGraph.Top + rcGraph.Height - 1;
-						graphics.DrawLine(plotPen, new Point(left + num6, num9), new Point(left + num6, num10));
+						int y = bottom - (int)((float)(buffer[i] - iMin) * coeff);
+						int yBottom = rcGraph.Top + rcGraph.Height - 1;
+						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
 				}
-				num6++;
+				column++;
 			}
 			for (int j = 0; j < counter; j++)
 			{
@@ -817,34 +817,34 @@ namespace WinOxy
 				{
 					if (viewType == Config.TrendViewType.Envelope)
 					{
-						int num11 = num - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
-						if (num11 < rcGraph.Top + 1)
+						int y1 = bottom - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
+						if (y1 < rcGraph.Top + 1)
 						{
-							num11 = rcGraph.Top + 1;
+							y1 = rcGraph.Top + 1;
 						}
-						if (num11 > rcGraph.Top + rcGraph.Height - 1)
+						if (y1 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num11 = rcGraph.Top + rcGraph.Height - 1;
+							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int num12 = num - (int)((float)(buffer[j] - iMin) * coeff);
-						if (num12 < rcGraph.Top + 1)
+						int y2 = bottom - (int)((float)(buffer[j] - iMin) * coeff);
+						if (y2 < rcGraph.Top + 1)
 						{
-							num12 = rcGraph.Top + 1;
+							y2 = rcGraph.Top + 1;
 						}
-						if (num12 > rcGraph.Top + rcGraph.Height - 1)
+						if (y2 > rcGraph.Top + rcGraph.Height - 1)
 						{
-							num12 = rcGraph.Top + rcGraph.Height - 1;
+							y2 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						graphics.DrawLine(plotPen, new Point(left + num6, num11), new Point(left + num6 + 1, num12));
+						graphics.DrawLine(plotPen, new Point(left + column, y1), new Point(left + column + 1, y2));
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int num13 = num - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
-						int num14 = rcGraph.Top + rcGraph.Height - 1;
-						graphics.DrawLine(plotPen, new Point(left + num6, num13), new Point(left + num6, num14));
+						int y = bottom - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
+						int yBottom = rcGraph.Top + rcGraph.Height - 1;
+						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
 				}
-				num6++;
+				column++;
 			}
 			graphics.Dispose();
 			Invalidate();
@@ -916,19 +916,19 @@ namespace WinOxy
 		/// </summary>
 		public int GetAverageValue()
 		{
-			int num = 0;
-			int num2 = 0;
+			int count = 0;
+			int sum = 0;
 			for (int i = 0; i < size; i++)
 			{
 				if (buffer[i] > 0)
 				{
-					num2 += buffer[i];
-					num++;
+					sum += buffer[i];
+					count++;
 				}
 			}
-			if (num != 0)
+			if (count != 0)
 			{
-				return (short)(num2 / num);
+				return (short)(sum / count);
 			}
 			return -1;
 		}
@@ -992,19 +992,19 @@ namespace WinOxy
 		/// </summary>
 		private void plotNameLabel_Click(object sender, EventArgs e)
 		{
-			bool flag = false;
-			int num;
-			int argb;
+			bool changed = false;
+			int pulseArgb;
+			int saturArgb;
 			if (trendType == Config.TrendType.Pulse)
 			{
 				colorDialog.Color = Color.FromArgb(document.Montage.PulseColor);
 				if (colorDialog.ShowDialog() == DialogResult.OK)
 				{
-					num = colorDialog.Color.ToArgb();
-					if (num != document.Montage.PulseColor)
+					pulseArgb = colorDialog.Color.ToArgb();
+					if (pulseArgb != document.Montage.PulseColor)
 					{
-						document.Montage.PulseColor = num;
-						flag = true;
+						document.Montage.PulseColor = pulseArgb;
+						changed = true;
 					}
 				}
 				plotPen.Color = Color.FromArgb(document.Montage.PulseColor);
@@ -1015,17 +1015,17 @@ namespace WinOxy
 				colorDialog.Color = Color.FromArgb(document.Montage.SaturColor);
 				if (colorDialog.ShowDialog() == DialogResult.OK)
 				{
-					argb = colorDialog.Color.ToArgb();
-					if (argb != document.Montage.SaturColor)
+					saturArgb = colorDialog.Color.ToArgb();
+					if (saturArgb != document.Montage.SaturColor)
 					{
-						document.Montage.SaturColor = argb;
-						flag = true;
+						document.Montage.SaturColor = saturArgb;
+						changed = true;
 					}
 				}
 				plotPen.Color = Color.FromArgb(document.Montage.SaturColor);
 				plotNameLabel.LinkColor = Color.FromArgb(document.Montage.SaturColor);
 			}
-			if (flag)
+			if (changed)
 			{
 				UpdatePlot(null, isNullableBeginCounter: false);
 			}
@@ -1109,29 +1109,29 @@ namespace WinOxy
 			{
 				return;
 			}
-			int num = e.X - rcGraph.Left;
-			if (num < 0 || num > rcGraph.Width - 1)
+			int x = e.X - rcGraph.Left;
+			if (x < 0 || x > rcGraph.Width - 1)
 			{
 				return;
 			}
-			int num2 = num + hScrollBar.Value;
+			int trendIndex = x + hScrollBar.Value;
 			if (document.Fragments.Count <= 0)
 			{
 				return;
 			}
 			foreach (OxyFragment fragment in document.Fragments)
 			{
-				int num3 = fragment.StartTime / document.Header.SamplingRate;
-				int num4 = fragment.Size / document.Header.SamplingRate;
-				if (num2 >= num3 && num2 <= num3 + num4)
+				int fragStart = fragment.StartTime / document.Header.SamplingRate;
+				int fragSize = fragment.Size / document.Header.SamplingRate;
+				if (trendIndex >= fragStart && trendIndex <= fragStart + fragSize)
 				{
 					Form parentForm = ParentForm;
 					OxyMainFrm oxyMainFrm = (OxyMainFrm)((parentForm is OxyMainFrm) ? parentForm : null);
 					// Turns the clicked second inside the fragment into a sample position in the
 					// fragment's data, e.g. offset 1000 samples at 100 Hz with a click 3 s in
 					// gives (10+3)*100=1300.
-					int num5 = (fragment.OffsetTime / document.Header.SamplingRate + (num2 - num3)) * document.Header.SamplingRate;
-					oxyMainFrm.SetOxyViewTime(num5);
+					int sample = (fragment.OffsetTime / document.Header.SamplingRate + (trendIndex - fragStart)) * document.Header.SamplingRate;
+					oxyMainFrm.SetOxyViewTime(sample);
 					break;
 				}
 			}
