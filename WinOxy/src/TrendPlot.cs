@@ -418,9 +418,9 @@ namespace WinOxy
 					labelWidth = dc.MeasureString(text, font).Width;
 					// A label is skipped when half its width would run past the right edge of the
 					// graph.
-					if ((float)(rcGraph.Left + i) < (float)rcGraph.Right - labelWidth / 2f)
+					if (rcGraph.Left + i < rcGraph.Right - labelWidth / 2f)
 					{
-						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + i) - labelWidth / 2f + 1f, bottom + 7));
+						dc.DrawString(text, font, brushBlack, new PointF(rcGraph.Left + i - labelWidth / 2f + 1f, bottom + 7));
 					}
 				}
 				bottomTime = bottomTime.AddMinutes(1 * document.Header.TrendsInterval);
@@ -437,9 +437,9 @@ namespace WinOxy
 					text = topTime.ToString("t");
 					labelWidth = dc.MeasureString(text, font).Width;
 					labelHeight = dc.MeasureString(text, font).Height;
-					if ((float)(rcGraph.Left + j) < (float)rcGraph.Right - labelWidth / 2f)
+					if (rcGraph.Left + j < rcGraph.Right - labelWidth / 2f)
 					{
-						dc.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left + j) - labelWidth / 2f + 1f, (float)top - labelHeight - 6f));
+						dc.DrawString(text, font, brushBlack, new PointF(rcGraph.Left + j - labelWidth / 2f + 1f, top - labelHeight - 6f));
 					}
 				}
 				topTime = topTime.AddMinutes(1 * document.Header.TrendsInterval);
@@ -480,8 +480,7 @@ namespace WinOxy
 				int trendIndex = mouseX - rcGraph.Left + hScrollBar.Value;
 				if (trendIndex < document.Trends.Count)
 				{
-					object obj = document.Trends[trendIndex];
-					OxyTrend oxyTrend = (OxyTrend)((obj is OxyTrend) ? obj : null);
+					OxyTrend oxyTrend = (OxyTrend)document.Trends[trendIndex];
 					if (oxyTrend.SaturValue > 0)
 					{
 						saturText = oxyTrend.SaturValue.ToString();
@@ -493,11 +492,10 @@ namespace WinOxy
 					if (oxyTrend.PIValue > 0)
 					{
 						// PI is stored in tenths, so 57 shows as "5.7".
-						piText = ((float)oxyTrend.PIValue * 0.1).ToString("N1");
+						piText = (oxyTrend.PIValue * 0.1).ToString("N1");
 					}
 				}
-				Form parentForm = ParentForm;
-				OxyMainFrm oxyMainFrm = (OxyMainFrm)((parentForm is OxyMainFrm) ? parentForm : null);
+				OxyMainFrm oxyMainFrm = ParentForm as OxyMainFrm;
 				oxyMainFrm.SetTrendValueInTexts(saturText, pulseText, piText);
 			}
 		}
@@ -549,17 +547,17 @@ namespace WinOxy
 			}
 			// Pads and rounds the range to tens, e.g. min 63 gives (58/10)*10=50 and max 97 gives
 			// (107/10)*10=100. The result is then clamped to the type's limits.
-			iMin = (int)(float)((float)(iMin - 5.0) / 10.0) * 10;
+			iMin = (iMin - 5) / 10 * 10;
 			if (iMin < minValue)
 			{
 				iMin = minValue;
 			}
-			iMax = (int)(float)((float)(iMax + 10.0) / 10.0) * 10;
+			iMax = (iMax + 10) / 10 * 10;
 			if (iMax > maxValue)
 			{
 				iMax = maxValue;
 			}
-			coeff = (float)rcGraph.Height / (float)(iMax - iMin);
+			coeff = (float)rcGraph.Height / (iMax - iMin);
 			// If no non-zero values were found, iMin ends up at or above iMax. The range then
 			// falls back to minValue up to at most 120.
 			if (iMin >= iMax)
@@ -570,7 +568,7 @@ namespace WinOxy
 				{
 					iMax = 120;
 				}
-				coeff = (float)rcGraph.Height / (float)(iMax - iMin);
+				coeff = (float)rcGraph.Height / (iMax - iMin);
 			}
 			if (coeff == 0f)
 			{
@@ -603,11 +601,11 @@ namespace WinOxy
 			int mark = iMax;
 			while (mark >= iMin)
 			{
-				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((float)(mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((float)(mark - iMin) * coeff)));
+				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((mark - iMin) * coeff)));
 				text = ((trendType != Config.TrendType.PI) ? mark.ToString() : (mark * 0.1).ToString("N1"));
 				labelWidth = graphics.MeasureString(text, font).Width;
 				labelHeight = graphics.MeasureString(text, font).Height;
-				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - labelWidth, (float)(bottom - (int)((float)(mark - iMin) * coeff)) - labelHeight / 2f + 1f));
+				graphics.DrawString(text, font, brushBlack, new PointF(rcGraph.Left - 5 - labelWidth, bottom - (int)((mark - iMin) * coeff) - labelHeight / 2f + 1f));
 				mark -= step;
 			}
 			int column = 0;
@@ -637,7 +635,7 @@ namespace WinOxy
 					// it breaks the line, so gaps in the data show as gaps.
 					if (viewType == Config.TrendViewType.Envelope && prevValue != 0)
 					{
-						int y1 = bottom - (int)((float)(prevValue - iMin) * coeff);
+						int y1 = bottom - (int)((prevValue - iMin) * coeff);
 						if (y1 < rcGraph.Top + 1)
 						{
 							y1 = rcGraph.Top + 1;
@@ -646,7 +644,7 @@ namespace WinOxy
 						{
 							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int y2 = bottom - (int)((float)(value - iMin) * coeff);
+						int y2 = bottom - (int)((value - iMin) * coeff);
 						if (y2 < rcGraph.Top + 1)
 						{
 							y2 = rcGraph.Top + 1;
@@ -659,7 +657,7 @@ namespace WinOxy
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int y = bottom - (int)((float)(value - iMin) * coeff);
+						int y = bottom - (int)((value - iMin) * coeff);
 						int yBottom = rcGraph.Top + rcGraph.Height - 1;
 						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
@@ -733,7 +731,7 @@ namespace WinOxy
 				{
 					iMax = 120;
 				}
-				coeff = (float)rcGraph.Height / (float)(iMax - iMin);
+				coeff = (float)rcGraph.Height / (iMax - iMin);
 			}
 			if (coeff == 0f)
 			{
@@ -763,11 +761,11 @@ namespace WinOxy
 			int mark = iMax;
 			while (mark >= iMin)
 			{
-				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((float)(mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((float)(mark - iMin) * coeff)));
+				graphics.DrawLine(darkGrayPen, new Point(rcGraph.Left - 5, bottom - (int)((mark - iMin) * coeff)), new Point(rcGraph.Left - 1, bottom - (int)((mark - iMin) * coeff)));
 				text = ((trendType != Config.TrendType.PI) ? mark.ToString() : (mark * 0.1).ToString("N1"));
 				labelWidth = graphics.MeasureString(text, font).Width;
 				labelHeight = graphics.MeasureString(text, font).Height;
-				graphics.DrawString(text, font, brushBlack, new PointF((float)(rcGraph.Left - 5) - labelWidth, (float)(bottom - (int)((float)(mark - iMin) * coeff)) - labelHeight / 2f + 1f));
+				graphics.DrawString(text, font, brushBlack, new PointF(rcGraph.Left - 5 - labelWidth, bottom - (int)((mark - iMin) * coeff) - labelHeight / 2f + 1f));
 				mark -= step;
 			}
 			int column = 0;
@@ -780,7 +778,7 @@ namespace WinOxy
 				{
 					if (viewType == Config.TrendViewType.Envelope)
 					{
-						int y1 = bottom - (int)((float)(buffer[i] - iMin) * coeff);
+						int y1 = bottom - (int)((buffer[i] - iMin) * coeff);
 						if (y1 < rcGraph.Top + 1)
 						{
 							y1 = rcGraph.Top + 1;
@@ -789,7 +787,7 @@ namespace WinOxy
 						{
 							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int y2 = bottom - (int)((float)(buffer[i + 1] - iMin) * coeff);
+						int y2 = bottom - (int)((buffer[i + 1] - iMin) * coeff);
 						if (y2 < rcGraph.Top + 1)
 						{
 							y2 = rcGraph.Top + 1;
@@ -802,7 +800,7 @@ namespace WinOxy
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int y = bottom - (int)((float)(buffer[i] - iMin) * coeff);
+						int y = bottom - (int)((buffer[i] - iMin) * coeff);
 						int yBottom = rcGraph.Top + rcGraph.Height - 1;
 						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
@@ -817,7 +815,7 @@ namespace WinOxy
 				{
 					if (viewType == Config.TrendViewType.Envelope)
 					{
-						int y1 = bottom - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
+						int y1 = bottom - (int)((buffer[(j + size - 1) % size] - iMin) * coeff);
 						if (y1 < rcGraph.Top + 1)
 						{
 							y1 = rcGraph.Top + 1;
@@ -826,7 +824,7 @@ namespace WinOxy
 						{
 							y1 = rcGraph.Top + rcGraph.Height - 1;
 						}
-						int y2 = bottom - (int)((float)(buffer[j] - iMin) * coeff);
+						int y2 = bottom - (int)((buffer[j] - iMin) * coeff);
 						if (y2 < rcGraph.Top + 1)
 						{
 							y2 = rcGraph.Top + 1;
@@ -839,7 +837,7 @@ namespace WinOxy
 					}
 					if (viewType == Config.TrendViewType.Trend)
 					{
-						int y = bottom - (int)((float)(buffer[(j + size - 1) % size] - iMin) * coeff);
+						int y = bottom - (int)((buffer[(j + size - 1) % size] - iMin) * coeff);
 						int yBottom = rcGraph.Top + rcGraph.Height - 1;
 						graphics.DrawLine(plotPen, new Point(left + column, y), new Point(left + column, yBottom));
 					}
@@ -897,17 +895,17 @@ namespace WinOxy
 					iMax = buffer[i];
 				}
 			}
-			iMin = (int)(float)((float)(iMin - 5.0) / 10.0) * 10;
+			iMin = (iMin - 5) / 10 * 10;
 			if (iMin < minValue)
 			{
 				iMin = minValue;
 			}
-			iMax = (int)(float)((float)(iMax + 10.0) / 10.0) * 10;
+			iMax = (iMax + 10) / 10 * 10;
 			if (iMax > maxValue)
 			{
 				iMax = maxValue;
 			}
-			coeff = (float)rcGraph.Height / (float)(iMax - iMin);
+			coeff = (float)rcGraph.Height / (iMax - iMin);
 			DrawRecordPlot();
 		}
 
@@ -1084,8 +1082,7 @@ namespace WinOxy
 			{
 				mouseX = -1;
 				Invalidate();
-				Form parentForm = ParentForm;
-				OxyMainFrm oxyMainFrm = (OxyMainFrm)((parentForm is OxyMainFrm) ? parentForm : null);
+				OxyMainFrm oxyMainFrm = ParentForm as OxyMainFrm;
 				oxyMainFrm.SetTrendValueInTexts("---", "---", "---");
 			}
 		}
@@ -1125,8 +1122,7 @@ namespace WinOxy
 				int fragSize = fragment.Size / document.Header.SamplingRate;
 				if (trendIndex >= fragStart && trendIndex <= fragStart + fragSize)
 				{
-					Form parentForm = ParentForm;
-					OxyMainFrm oxyMainFrm = (OxyMainFrm)((parentForm is OxyMainFrm) ? parentForm : null);
+					OxyMainFrm oxyMainFrm = ParentForm as OxyMainFrm;
 					// Turns the clicked second inside the fragment into a sample position in the
 					// fragment's data, e.g. offset 1000 samples at 100 Hz with a click 3 s in
 					// gives (10+3)*100=1300.
