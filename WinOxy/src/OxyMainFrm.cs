@@ -403,7 +403,7 @@ namespace WinOxy
             if (File.Exists(patDataPath) )
             {
                 StreamReader sr = new StreamReader(patDataPath, Encoding.GetEncoding("windows-1251"));
-                string patDataPath2 = sr.ReadLine();
+                string invPath = sr.ReadLine();
                 string readLine = "";
                 // name 
                 readLine = sr.ReadLine( );
@@ -482,7 +482,7 @@ namespace WinOxy
                 readLine = sr.ReadLine( );
                 readLine.CopyTo(0, inv.Doctor, 0, readLine.Length);
                 sr.Close();
-                return patDataPath2;
+                return invPath;
             }
             return "";
         }
@@ -490,10 +490,10 @@ namespace WinOxy
 		internal void createDocFromPatDataFile()
 		{
             OxyInvInfo inv = new OxyInvInfo("");
-            string readLine = loadPatData(ref inv);
-            if (!readLine.Equals(""))
+            string invPath = loadPatData(ref inv);
+            if (!invPath.Equals(""))
             {
-                NewInvestigation(inv, readLine, true);
+                NewInvestigation(inv, invPath, true);
             }         
 		}	
 
