@@ -65,7 +65,7 @@ namespace WinOxy
 
             // The mean covers the whole ring, including this fragment, so the baseline follows
             // drift over the correction interval rather than one fragment.
-            short difference = median();
+            short difference = mean();
 
             if (Config.IsolineCorrection)
             {
@@ -125,7 +125,7 @@ namespace WinOxy
             }           
         }
 
-        private short median()
+        private short mean()
         {
             int sum = 0;
             int count = 0;
