@@ -12,7 +12,7 @@ namespace WinOxy
         private int buffer_length = 250;
         private short counter;
         private short min;
-        private short max = 4095;
+        private short max = Config.MAX_VALUE;
 
  
        
@@ -37,7 +37,7 @@ namespace WinOxy
             if (bFirstFragment)
             {
                 counter = 0;
-                max = 4095;
+                max = Config.MAX_VALUE;
                 min = 0;
                 buffer_length = Config.IsolineCorrectionInterval;
                 cicle_buffer = new short[buffer_length];
@@ -45,13 +45,13 @@ namespace WinOxy
             }
             for (int c = index; c < index + length; c++)
             {
-                if (samples[c] < 0)
+                if (samples[c] < Config.MIN_VALUE)
                 {
-                    samples[c] = 0;
+                    samples[c] = Config.MIN_VALUE;
                 }
-                if (samples[c] > 4095)
+                if (samples[c] > Config.MAX_VALUE)
                 {
-                    samples[c] = 4095;
+                    samples[c] = Config.MAX_VALUE;
                 }
 
                 // Stores the clamped sample before centring; the ring always holds raw 0..4095
@@ -78,11 +78,11 @@ namespace WinOxy
             {
                 for (int c = index; c < index + length; c++)
                 {
-                    samples[c] -= 2048;
+                    samples[c] -= Config.CENTER_VALUE;
                 } 
             }           
             max = 0;
-            min = 4095;
+            min = Config.MAX_VALUE;
             for (int c = 0; c < buffer_length; c++)
             {
                 // Only positive entries count, so unfilled slots and samples clamped to zero are
@@ -102,13 +102,13 @@ namespace WinOxy
                     }
                     else
                     {
-                        if (cicle_buffer[c] - 2048 < min)
+                        if (cicle_buffer[c] - Config.CENTER_VALUE < min)
                         {
-                            min = (short)(cicle_buffer[c] - 2048);
+                            min = (short)(cicle_buffer[c] - Config.CENTER_VALUE);
                         }
-                        if (cicle_buffer[c] - 2048 > max)
+                        if (cicle_buffer[c] - Config.CENTER_VALUE > max)
                         {
-                            max = (short)(cicle_buffer[c] - 2048);
+                            max = (short)(cicle_buffer[c] - Config.CENTER_VALUE);
                         }
 
                     }
@@ -153,7 +153,7 @@ namespace WinOxy
         internal short GetDifference(short[,] buffer, int channel, int index, int length)
         {
             max = 0;
-            min = 4095;          
+            min = Config.MAX_VALUE;          
             short difference = 0;
             if (Config.IsolineCorrection)
             {
@@ -175,13 +175,13 @@ namespace WinOxy
             }
             for (int c = index; c < index + length; c++)
             {
-                if (buffer[c, channel] < 0)
+                if (buffer[c, channel] < Config.MIN_VALUE)
                 {
-                    buffer[c, channel] = 0;
+                    buffer[c, channel] = Config.MIN_VALUE;
                 }
-                if (buffer[c, channel] > 4095)
+                if (buffer[c, channel] > Config.MAX_VALUE)
                 {
-                    buffer[c, channel] = 4095;
+                    buffer[c, channel] = Config.MAX_VALUE;
                 }
                 if (Config.IsolineCorrection)
                 {
@@ -189,7 +189,7 @@ namespace WinOxy
                 }
                 else
                 {
-                    buffer[c, channel] -= 2048; 
+                    buffer[c, channel] -= Config.CENTER_VALUE; 
                 }
                 if (buffer[c, channel] < min)
                 {

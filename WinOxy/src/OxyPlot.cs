@@ -479,11 +479,11 @@ namespace WinOxy
 				bFirstFragment[i] = true;
 				// 4095 is taken as the full raw sample range, so a full-range value spans one
 				// band. Example: a 94 px band gives 94/4095, about 0.023 px per unit.
-				coeffs[i] = (float)areaGraphs[i].Height/4095.0F;
+				coeffs[i] = (float)areaGraphs[i].Height/Config.MAX_VALUE;
 			}
 			// fullCoeff scales by one band (or the whole area when overlaid) and is used for the
 			// fixed gains. Drawing a 200% gain therefore multiplies it by 200/100.
-			fullCoeff = ch/4095.0F;
+			fullCoeff = ch/(float)Config.MAX_VALUE;
 		}
 			
 		private void drawBackDC(Graphics dc) {
@@ -573,7 +573,7 @@ namespace WinOxy
 			int sample = hScrollBar.Value;
 			int wWidth = rcArea.Width;
 			
-			short shMax = 4095;
+			short shMax = Config.MAX_VALUE;
 			int AreaH = rcArea.Height;
 			if (!document.Montage.IsOverlayPlots && channelsCount > 0 ) {
 				AreaH = rcArea.Height / channelsCount;
@@ -757,7 +757,7 @@ namespace WinOxy
 			}
 			int size = 0;
 
-			short shMax = 4095;
+			short shMax = Config.MAX_VALUE;
 			int AreaH = rcArea.Height;
 			if (!document.Montage.IsOverlayPlots && channelsCount > 0 ) {
 				AreaH = rcArea.Height / channelsCount;
