@@ -31,30 +31,29 @@ namespace OxyImporter
                 {
                     FileStream stream = new FileStream(invOxyFilename, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-                    OxyHeader oxyData = new OxyHeader("");
+                    OxyHeader oxyHeader = new OxyHeader("");
 
                     // Offsets in the header are absolute from the start of the file, so reading
                     // begins at position 0.
                     stream.Seek(0, SeekOrigin.Begin);
 
-                    oxyData.Deserialize(stream);
+                    oxyHeader.Deserialize(stream);
 
                     OxyInvInfo oxyInvInfo = new OxyInvInfo("");
 
                     // The examination block is found through the offset stored in the header, not
                     // by its position right after the header.
-                    stream.Seek(oxyData.InvInfoOffset, SeekOrigin.Begin);
+                    stream.Seek(oxyHeader.InvInfoOffset, SeekOrigin.Begin);
 
                     // The header's version selects the text layout of the block: byte-encoded for
                     // version 2 and above, BinaryReader chars otherwise.
-                    oxyInvInfo.Deserialize(stream, oxyData.Version);
+                    oxyInvInfo.Deserialize(stream, oxyHeader.Version);
 
 
 
-                    StreamWriter sw = null;
                     // The output is written in the system ANSI code page (Encoding.Default) and
                     // overwrites any existing file.
-                    sw = new StreamWriter(patInfoFileName, false, System.Text.Encoding.Default);
+                    StreamWriter sw = new StreamWriter(patInfoFileName, false, System.Text.Encoding.Default);
 
                     // The importing side reads these lines by position, so this order must be
                     // kept. It differs from the field order in the file: job comes before
