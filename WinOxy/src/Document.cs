@@ -21,7 +21,7 @@ namespace WinOxy
         internal OxyHeader Header = new OxyHeader("");
         internal OxyInvInfo Investigation = new OxyInvInfo("");
         internal OxyMontage Montage = new OxyMontage("");
-        internal OxyChannel[] Channels = new OxyChannel[(int)OXY_FORMAT.OXY_MAX_CHANNELS];
+        internal OxyChannel[] Channels = new OxyChannel[OXY_FORMAT.OXY_MAX_CHANNELS];
         //упорядоченный список виртуальных файлов-фрагментов
         internal ArrayList Fragments = new ArrayList();
         //тренды
